@@ -1,6 +1,5 @@
 using Android.Content;
 using Android.OS;
-using Android.Webkit;
 using Newtonsoft.Json;
 using System;
 using System.IO;

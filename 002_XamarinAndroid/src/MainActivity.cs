@@ -137,7 +137,7 @@ namespace XamarinAndroid
 
 
 
-            ShareSendBttn = FindViewById<Button>(Resource.Id.shareSendBttn);
+            ShareSendBttn = FindViewById<Button>(Resource.Id.allselect);
 
             var RefrechBttn = FindViewById<ImageButton>(Resource.Id.menu_refrech);
             RefrechBttn.Click += (a, c) =>
@@ -180,7 +180,7 @@ namespace XamarinAndroid
             navigationViewListener.NavigationItemClicked += NavigationViewListener_NavigationItemClicked;
 
 
-            searchView = FindViewById<AndroidX.AppCompat.Widget.SearchView>(Resource.Id.search_view);
+            searchView = FindViewById<AndroidX.AppCompat.Widget.SearchView>(Resource.Id.searchView1);
 
             var removeAdsMenu = navigationViewListener.FindNavigationItem(Resource.Id.nav_remove_ads_id);
             if (IsAppActive && removeAdsMenu != null)

@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Speech;
 using System.Collections.Generic;
 using Java.Util;
-using static Android.OS.PowerManager;
 
 namespace Android.Basic.Helpers
 {

@@ -1,4 +1,3 @@
-using Android.Service.Autofill;
 using Plugin.CurrentActivity;
 using SQLite;
 using System;

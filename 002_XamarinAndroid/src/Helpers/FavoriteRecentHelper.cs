@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.Basic;
-using Android.Basic.Activitys;
 using Xamarin.Essentials;
 
 using static Android.Basic.StorageHelper;

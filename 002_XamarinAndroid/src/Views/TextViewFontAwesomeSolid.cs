@@ -3,7 +3,6 @@ using Android.Graphics;
 using Android.Util;
 using Android.Widget;
 using XamarinAndroid;
-using XamarinAndroid.SingleTons;
 
 namespace XamarinAndroid.Views
 {

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Text;
 using Android.Basic.Helpers;
 using Android.Content;
+using XamarinAndroid;
 
 
 namespace English.ViewModels

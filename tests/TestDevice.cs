@@ -77,22 +77,31 @@ namespace Tests
             Phone = Device.Start(Dir, output, typeof(XamarinAndroid.MainActivity).Assembly);
         }
 
-        /// <summary>Static fields go back to their first values, as in a new process: plain fields
-        /// are cleared and the type initializers run again; readonly fields holding the app's own
-        /// objects keep them, with their event handlers dropped.</summary>
+        static Dictionary<FieldInfo, object> firstValues;
+
+        /// <summary>Static fields go back to the values they had when their types were first
+        /// made (collections as new empty ones), as in a new process; readonly fields keep their
+        /// objects, with those objects' event handlers dropped.</summary>
         static void ResetStatics(params Assembly[] assemblies)
         {
             const BindingFlags all = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-            foreach (var type in assemblies.SelectMany(a => a.GetTypes()).Where(t => !t.ContainsGenericParameters))
+            var types = assemblies.SelectMany(a => a.GetTypes()).Where(t => !t.ContainsGenericParameters).ToList();
+            if (firstValues == null)
             {
-                var fields = type.GetFields(all).Where(f => !f.IsLiteral).ToList();
-                var kept = fields.Where(f => f.IsInitOnly && assemblies.Contains(f.FieldType.Assembly)).ToList();
-                foreach (var f in fields.Where(f => !f.IsInitOnly)) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-                foreach (var o in kept.Select(f => f.GetValue(null)).Where(o => o != null))
-                    foreach (var e in o.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
-                                 .Where(e => typeof(Delegate).IsAssignableFrom(e.FieldType)))
-                        e.SetValue(o, null);
-                if (kept.Count == 0) type.TypeInitializer?.Invoke(null, null);
+                foreach (var t in types) System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+                firstValues = types.SelectMany(t => t.GetFields(all)).Where(f => !f.IsLiteral).ToDictionary(f => f, f => f.GetValue(null));
+            }
+            foreach (var (field, first) in firstValues)
+            {
+                if (field.IsInitOnly)
+                {
+                    if (first != null && assemblies.Contains(first.GetType().Assembly))
+                        foreach (var e in first.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                                     .Where(e => typeof(Delegate).IsAssignableFrom(e.FieldType)))
+                            e.SetValue(first, null);
+                    continue;
+                }
+                field.SetValue(null, first is System.Collections.ICollection { Count: 0 } ? Activator.CreateInstance(first.GetType()) : first);
             }
         }
 

@@ -109,7 +109,7 @@ namespace StandIn
                     break;
                 case "answer":
                     var request = Phone.Request ?? throw new CommandException("nothing is asked");
-                    Phone.Request = null;
+                    Phone.Requests.Pop();
                     request.Answer(Arg(1) == "ok", w.Length > 2 ? string.Join(' ', w.Skip(2)) : null);
                     break;
                 case "boot":

@@ -273,7 +273,9 @@ namespace XamarinAndroid.Data
                             var f = files.FirstOrDefault();
                             if (RenameApks)
                             {
-                                var f2 = PackageAppHelper.RenameFile(f, title + ".apk", true);
+                                // f is already the stamped copy made above; copying it again within the
+                                // same second would write it onto itself and empty it.
+                                var f2 = f;
                                 await Share.RequestAsync(new ShareFileRequest
                                 {
                                     Title = title,
@@ -349,12 +351,14 @@ namespace XamarinAndroid.Data
                 CategoriesList = CategoriesList.Where(p => p.IsSystem == false).ToList();
 
 
-            // SortBy 1 sorts by size ascending, 2 by name, 3 by last modified newest first; any
-            // other value keeps the helper's order.
-            if (PackageAppHelper.SortBy == 1)
+            // SortBy follows the sort dialog: 0 sorts by name, 1 by size ascending, 2 by version
+            // name, 3 by install date newest first; any other value keeps the helper's order.
+            if (PackageAppHelper.SortBy == 0)
+                CategoriesList = CategoriesList.OrderBy(o => o.AppName).ToList();
+            else if (PackageAppHelper.SortBy == 1)
                 CategoriesList = CategoriesList.OrderBy(o => o.SizeBytes).ToList();
             else if (PackageAppHelper.SortBy == 2)
-                CategoriesList = CategoriesList.OrderBy(o => o.AppName).ToList();
+                CategoriesList = CategoriesList.OrderBy(o => o.VersionName).ToList();
             else if (PackageAppHelper.SortBy == 3)
                 CategoriesList = CategoriesList.OrderBy(o => o.LastModifiedLong).Reverse().ToList();
 
@@ -376,7 +380,7 @@ namespace XamarinAndroid.Data
                 InstalledAppInfo fi = ff;
                 // IsSelected on the item and the SelectedAppInfos dictionary are both updated;
                 // rows draw their check state from the dictionary.
-                fi.IsSelected = !fi.IsSelected;
+                fi.IsSelected = !PackageAppHelper.SelectedAppInfos.ContainsKey(fi.PackageName);
                 if (fi.IsSelected)
                 {
                     check.SetImageDrawable(checkIconChecked);
@@ -922,7 +926,7 @@ namespace XamarinAndroid.Data
 
                     ImageButton check = (dd as View).FindViewById<ImageButton>(Resource.Id.checkuncheck);
                     InstalledAppInfo fi = ff;
-                    fi.IsSelected = !fi.IsSelected;
+                    fi.IsSelected = !PackageAppHelper.SelectedAppInfos.ContainsKey(fi.PackageName);
                     if (fi.IsSelected)
                     {
                         check.SetImageDrawable(checkIconChecked);

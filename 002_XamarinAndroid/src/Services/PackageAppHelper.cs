@@ -145,6 +145,7 @@ namespace XamarinAndroid.Services
                     InstalledAppInfo app = new InstalledAppInfo();
                     app.AppName = appInfo.LoadLabel(packageManager);
                     app.PackageName = appInfo.PackageName;
+                    app.VersionName = packageManager.GetPackageInfo(appInfo.PackageName, 0).VersionName;
                     app.Icon = appInfo.LoadIcon(packageManager);
                     app.IsSystem = (appInfo.Flags & ApplicationInfoFlags.System) != 0;
                     var sourceDir = appInfo.SourceDir;

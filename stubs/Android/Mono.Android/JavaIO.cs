@@ -31,8 +31,8 @@ namespace Java.IO
             get
             {
                 var full = AbsolutePath;
-                var target = new FileInfo(full).ResolveLinkTarget(true);
-                return target?.FullName ?? full;
+                FileSystemInfo info = Directory.Exists(full) ? new DirectoryInfo(full) : new FileInfo(full);
+                return info.Exists ? info.ResolveLinkTarget(true)?.FullName ?? full : full;
             }
         }
         public string Name => System.IO.Path.GetFileName(Path);
@@ -89,7 +89,7 @@ namespace Java.IO
         public FileInputStream(File file)
         {
             if (!file.IsFile) throw new FileNotFoundException(file.Path + ": open failed: ENOENT (No such file or directory)");
-            stream = System.IO.File.OpenRead(file.Path);
+            stream = new FileStream(file.Path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
         }
 
         /// <summary>Java's contract: -1 at the end of the stream.</summary>
@@ -106,7 +106,8 @@ namespace Java.IO
     public class FileOutputStream : Java.Lang.Object
     {
         readonly FileStream stream;
-        public FileOutputStream(File file) { stream = System.IO.File.Create(file.Path); }
+        /// <summary>Java's contract: an existing file is emptied first, even one being read.</summary>
+        public FileOutputStream(File file) { stream = new FileStream(file.Path, FileMode.Create, FileAccess.Write, FileShare.ReadWrite); }
         public void Write(byte[] buffer, int offset, int count) => stream.Write(buffer, offset, count);
         public void Close() => stream.Dispose();
         public override void Dispose() => stream.Dispose();

@@ -65,7 +65,9 @@ namespace StandIn
         public static List<Android.Views.Window> Windows { get; } = new();
         public static List<Android.App.Activity> Activities { get; } = new();
         public static HashSet<string> Granted { get; private set; } = new();
-        public static PendingRequest Request { get; set; }
+        /// <summary>Requests waiting for an answer; the last one asked is on top.</summary>
+        public static Stack<PendingRequest> Requests { get; } = new();
+        public static PendingRequest Request => Requests.Count > 0 ? Requests.Peek() : null;
         public static string Clipboard { get; set; }
         public static bool Keyboard { get; set; }
 
@@ -90,7 +92,7 @@ namespace StandIn
             Main = new Looper();
             Windows.Clear();
             Activities.Clear();
-            Request = null;
+            Requests.Clear();
             Clipboard = null;
             Keyboard = false;
             Android.Content.ContentResolver.Reset();
@@ -122,7 +124,7 @@ namespace StandIn
 
         public static void Ask(string what, Action<bool, string> answer)
         {
-            Request = new PendingRequest { What = what, Answer = answer };
+            Requests.Push(new PendingRequest { What = what, Answer = answer });
             Print("ask", what);
         }
 

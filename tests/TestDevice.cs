@@ -63,6 +63,7 @@ namespace Tests
         /// <summary>A package archive: the manifest with its versionName, padded to the size.</summary>
         public static void WriteApk(string path, string package, string versionName, int size)
         {
+            File.Delete(path);
             using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))
             using (var w = new StreamWriter(zip.CreateEntry("AndroidManifest.xml", CompressionLevel.NoCompression).Open()))
                 w.Write($"<manifest xmlns:android=\"http://schemas.android.com/apk/res/android\" package=\"{package}\" android:versionName=\"{versionName}\" />");

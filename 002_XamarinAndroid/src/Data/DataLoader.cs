@@ -800,7 +800,6 @@ namespace XamarinAndroid.Data
         {
 
             IMenuItem mnuItem = menuItem;
-            IsMenuClicked = true;
             // sendApk is checked with its own if rather than joining the else-if chain, so after
             // sharing, the remaining checks still run and match nothing.
             if (mnuItem.ItemId == Resource.Id.sendApk)
@@ -870,7 +869,6 @@ namespace XamarinAndroid.Data
                 AppInfoActivity.AppInfo = game;
                 NavigationService.Navigate(context, typeof(AppInfoActivity));
             }
-            IsMenuClicked = true;
         }
 
         /// <summary>

@@ -295,6 +295,7 @@ namespace Android.Views
                 target.Add(new MenuItem(Phone.Res.Reference(a.Get("id")), Phone.Res.Resolve(a.Get("title")) ?? "")
                 {
                     Visible = a.Get("visible") != "false",
+                    Checked = a.Get("checked") == "true",
                     Icon = Phone.Res.Reference(a.Get("icon"))
                 });
             }

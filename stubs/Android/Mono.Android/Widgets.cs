@@ -46,7 +46,9 @@ namespace Android.Widget
 
         public override string Describe() =>
             "\"" + Text.Replace("\n", "\\n") + "\"" + (TextColor is Color c ? " " + c : "")
-            + (PaintFlags.HasFlag(PaintFlags.UnderlineText) ? " underlined" : "");
+            + (PaintFlags.HasFlag(PaintFlags.UnderlineText) ? " underlined" : "")
+            + string.Concat((text as Android.Text.SpannedText)?.Spans.Where(x => x.What is Android.Text.Style.ForegroundColorSpan)
+                .Select(x => " " + ((Android.Text.Style.ForegroundColorSpan)x.What).ForegroundColor + "=\"" + Text[x.Start..x.End].Replace("\n", "\\n") + "\"") ?? new string[0]);
     }
 
     public class EditText : TextView

@@ -84,8 +84,15 @@ namespace StandIn
             Windows.Show(activity.Window);
             activity.Create();
             activity.Start();
-            if (!top) return;
+            if (top) Resume(activity);
+            else activity.Stop();
+        }
+
+        /// <summary>Resumes the activity now on top; its options menu is made the first time.</summary>
+        static void Resume(Activity activity)
+        {
             activity.Resume();
+            if (activity.OptionsMenu != null) return;
             var menu = new AndroidX.AppCompat.View.Menu.MenuBuilder(activity);
             activity.OnCreateOptionsMenu(menu);
             activity.OptionsMenu = menu;
@@ -106,7 +113,7 @@ namespace StandIn
                     if (activity.RequestCode >= 0 && activity.Caller == next)
                         next.DeliverResult(activity.RequestCode, Result.Canceled, null);
                     next.Start();
-                    next.Resume();
+                    Resume(next);
                 }
                 activity.Stop();
                 activity.Destroy();

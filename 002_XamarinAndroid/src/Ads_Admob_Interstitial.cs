@@ -76,6 +76,7 @@ namespace XamarinAndroid
 
         public override void OnAdClosed()
         {
+            AdClosed?.Invoke(this, new EventArgs());
         }
     }
 

@@ -20,7 +20,7 @@ namespace StandIn
             if (top == Phone.TopActivity?.Window)
             {
                 var activity = Phone.TopActivity;
-                s.Append(" theme=").Append(Phone.Res.Name(activity.ThemeResId));
+                if (activity.ThemeResId != 0) s.Append(" theme=").Append(Phone.Res.Name(activity.ThemeResId));
                 if (top.BackgroundResource != 0) s.Append(" background=").Append(Phone.Res.Name(top.BackgroundResource));
             }
             if (Phone.Keyboard) s.Append(" keyboard");

@@ -92,10 +92,8 @@ namespace Android.App
         internal void Destroy() => OnDestroy();
         internal void DeliverResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
 
-        public void SetContentView(int layoutResID)
-        {
-            Window.Content = LayoutInflater.From(this).Inflate(layoutResID, null);
-        }
+        public void SetContentView(int layoutResID) => SetContentView(LayoutInflater.From(this).Inflate(layoutResID, null));
+        public void SetContentView(View view) => Window.Content = view;
 
         public T FindViewById<T>(int id) where T : View => Window.Content?.FindViewById<T>(id);
 

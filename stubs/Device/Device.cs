@@ -34,30 +34,35 @@ namespace StandIn
         {
             var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) return true;
-            var rest = string.Join(' ', words.Skip(1));
-            switch (words[0])
+            if (words[0] == "quit") return false;
+            try
             {
-                case "quit": return false;
-                case "screen": break;
-                case "wait": Phone.Main.Pump(int.Parse(words[1])); break;
-                default:
+                if (words[0] == "wait") Phone.Main.Pump(Number(words, 1));
+                else if (words[0] != "screen")
+                {
+                    CommandException error = null;
                     Phone.Main.Run(() =>
                     {
-                        try { Do(words, rest); }
-                        catch (CommandException e) { Phone.Print("error", e.Message); }
+                        try { Do(words); }
+                        catch (CommandException e) { error = e; }
                     });
-                    break;
+                    if (error != null) throw error;
+                }
             }
+            catch (CommandException e) { Phone.Print("error", e.Message); }
             Phone.Out.Write(Screen.Render());
             return true;
         }
+
+        static int Number(string[] w, int i) =>
+            i < w.Length && int.TryParse(w[i], out var n) ? n : throw new CommandException(w[0] + " needs a number");
 
         class CommandException : Exception
         {
             public CommandException(string message) : base(message) { }
         }
 
-        static void Do(string[] w, string rest)
+        static void Do(string[] w)
         {
             string Arg(int i) => i < w.Length ? w[i] : throw new CommandException("usage: " + w[0] + " needs more words");
             switch (w[0])
@@ -98,7 +103,7 @@ namespace StandIn
                     else throw new CommandException(w[1] + " is no text box");
                     break;
                 case "pick":
-                    (View(Arg(1)) as Spinner ?? throw new CommandException(w[1] + " is no spinner")).SetSelection(int.Parse(Arg(2)));
+                    (View(Arg(1)) as Spinner ?? throw new CommandException(w[1] + " is no spinner")).SetSelection(Number(w, 2));
                     break;
                 case "switch":
                     (View(Arg(1)) as CompoundButton ?? throw new CommandException(w[1] + " is no switch")).PerformClick();
@@ -153,7 +158,7 @@ namespace StandIn
             var view = View(w.Length > 1 ? w[1] : throw new CommandException(w[0] + " needs a view"));
             if (w.Length < 3) return view;
             var rows = Rows(view);
-            int row = int.Parse(w[2]);
+            int row = Number(w, 2);
             if (row < 0 || row >= rows.Count) throw new CommandException(w[1] + " has no row " + row);
             return w.Length > 3 ? View(w[3], rows[row]) : rows[row];
         }

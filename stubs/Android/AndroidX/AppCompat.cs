@@ -60,14 +60,13 @@ namespace AndroidX.AppCompat.View.Menu
         public MenuBuilder(Context context) { }
 
         public List<StandIn.MenuItem> Items { get; } = new();
-        public bool OptionalIconsVisible { get; private set; }
 
         public void Add(StandIn.MenuItem item) => Items.Add(item);
         public IMenuItem FindItem(int id) => Items.FirstOrDefault(i => i.ItemId == id);
         public IMenuItem GetItem(int index) => Items[index];
         public int Size() => Items.Count;
         public void Clear() => Items.Clear();
-        public void SetOptionalIconsVisible(bool visible) => OptionalIconsVisible = visible;
+        public void SetOptionalIconsVisible(bool visible) { }
     }
 }
 

@@ -90,7 +90,6 @@ namespace AndroidX.DocumentFile.Provider
 
         public string Name => Path.GetFileName(FilePath.TrimEnd('/'));
         public bool IsDirectory => Directory.Exists(FilePath);
-        public bool Exists() => IsDirectory || File.Exists(FilePath);
 
         public DocumentFile[] ListFiles() => !IsDirectory ? new DocumentFile[0]
             : Directory.EnumerateFileSystemEntries(FilePath).OrderBy(p => p, StringComparer.Ordinal)

@@ -23,10 +23,7 @@ namespace AndroidX.RecyclerView.Widget
         readonly List<ViewHolder> holders = new();
         bool layoutPosted;
 
-        public LayoutManager GetLayoutManager() => layoutManager;
-        LayoutManager layoutManager;
-        public void SetLayoutManager(LayoutManager layout) => layoutManager = layout;
-        public Adapter GetAdapter() => adapter;
+        public void SetLayoutManager(LayoutManager layout) { }
 
         public void SetAdapter(Adapter value)
         {
@@ -77,7 +74,6 @@ namespace AndroidX.RecyclerView.Widget
 
         public abstract class LayoutManager : Java.Lang.Object
         {
-            internal RecyclerView View;
             public virtual int PaddingLeft => 0;
             public virtual int PaddingRight => 0;
         }
@@ -86,20 +82,15 @@ namespace AndroidX.RecyclerView.Widget
     public class LinearLayoutManager : RecyclerView.LayoutManager
     {
         public const int Horizontal = 0, Vertical = 1;
-        public LinearLayoutManager(Context context, [GeneratedEnum] int orientation, bool reverseLayout) { Orientation = orientation; }
+        public LinearLayoutManager(Context context, [GeneratedEnum] int orientation, bool reverseLayout) { }
         protected LinearLayoutManager() { }
-        public int Orientation { get; protected set; } = Vertical;
     }
 
     public class GridLayoutManager : LinearLayoutManager
     {
         public GridLayoutManager(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) { SpanCount = 1; }
         public GridLayoutManager(Context context, int spanCount) { SpanCount = spanCount; }
-        public GridLayoutManager(Context context, int spanCount, [GeneratedEnum] int orientation, bool reverseLayout)
-        {
-            SpanCount = spanCount;
-            Orientation = orientation;
-        }
+        public GridLayoutManager(Context context, int spanCount, [GeneratedEnum] int orientation, bool reverseLayout) { SpanCount = spanCount; }
         public int SpanCount { get; set; }
     }
 }
@@ -109,8 +100,7 @@ namespace AndroidX.CardView.Widget
     public class CardView : Android.Widget.FrameLayout
     {
         public CardView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public Color? CardBackgroundColor { get; private set; }
-        public void SetCardBackgroundColor(Color color) => CardBackgroundColor = color;
+        public void SetCardBackgroundColor(Color color) { }
     }
 }
 

@@ -168,7 +168,6 @@ namespace Android.App
 
     public class Fragment : Java.Lang.Object
     {
-        public Activity Activity { get; internal set; }
         public View View { get; internal set; }
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
         public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
@@ -194,7 +193,6 @@ namespace Android.App
             steps.Add(() =>
             {
                 var container = activity.FindViewById<ViewGroup>(containerViewId);
-                fragment.Activity = activity;
                 fragment.View = fragment.OnCreateView(LayoutInflater.From(activity), container, null);
                 container.AddView(fragment.View);
                 fragment.OnViewCreated(fragment.View, null);
@@ -213,9 +211,7 @@ namespace Android.App
 
     public class PendingIntent : Java.Lang.Object
     {
-        public Intent Intent { get; private set; }
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) =>
-            new() { Intent = intent };
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new();
     }
 
     public class Notification : Java.Lang.Object

@@ -98,7 +98,6 @@ namespace Android.Content
     {
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionMain = "android.intent.action.MAIN";
-        public const string ActionSend = "android.intent.action.SEND";
         public const string ActionSendMultiple = "android.intent.action.SEND_MULTIPLE";
         public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string ActionDelete = "android.intent.action.DELETE";
@@ -196,7 +195,6 @@ namespace Android.Content
     {
         ISharedPreferencesEditor PutString(string key, string value);
         void Apply();
-        bool Commit();
     }
 }
 
@@ -232,9 +230,7 @@ namespace Android.Content.Res
 
     public class ColorStateList : Java.Lang.Object
     {
-        public int[][] States { get; }
-        public int[] Colors { get; }
-        public ColorStateList(int[][] states, int[] colors) { States = states; Colors = colors; }
+        public ColorStateList(int[][] states, int[] colors) { }
     }
 
     public class AssetManager : Java.Lang.Object

@@ -18,7 +18,6 @@ namespace Android.Graphics
         public byte R => (byte)(argb >> 16);
         public byte G => (byte)(argb >> 8);
         public byte B => (byte)argb;
-        public int ToArgb() => (int)argb;
         public static explicit operator int(Color c) => (int)c.argb;
 
         /// <summary>"#RRGGBB" or "#AARRGGBB", as Android's Color.parseColor takes them.</summary>
@@ -32,7 +31,7 @@ namespace Android.Graphics
 
         public override string ToString() => A == 0xFF ? "#" + (argb & 0xFFFFFF).ToString("X6") : "#" + argb.ToString("X8");
 
-        public static readonly Color Transparent = new(0), Aqua = Rgb(0x00FFFF), Aquamarine = Rgb(0x7FFFD4),
+        public static readonly Color Aqua = Rgb(0x00FFFF), Aquamarine = Rgb(0x7FFFD4),
             Bisque = Rgb(0xFFE4C4), Black = Rgb(0x000000), Blue = Rgb(0x0000FF), BlueViolet = Rgb(0x8A2BE2),
             Brown = Rgb(0xA52A2A), BurlyWood = Rgb(0xDEB887), CadetBlue = Rgb(0x5F9EA0), Chocolate = Rgb(0xD2691E),
             Coral = Rgb(0xFF7F50), CornflowerBlue = Rgb(0x6495ED), Crimson = Rgb(0xDC143C), DarkBlue = Rgb(0x00008B),
@@ -171,8 +170,7 @@ namespace Android.Graphics.Drawables
     {
         public string Name { get; }
         public Drawable(string name) { Name = name; }
-        public Color? Tint { get; private set; }
-        public void SetColorFilter(Color color, PorterDuff.Mode mode) => Tint = color;
+        public void SetColorFilter(Color color, PorterDuff.Mode mode) { }
         public override string ToString() => Name;
     }
 }

@@ -40,7 +40,6 @@ namespace Java.Lang
 
     public class Exception : System.Exception
     {
-        public Exception() { }
         public Exception(string message) : base(message) { }
     }
 
@@ -73,7 +72,6 @@ namespace Java.Util
     {
         public long Time { get; }
         public Date(long milliseconds) { Time = milliseconds; }
-        public Date() : this(Java.Lang.JavaSystem.CurrentTimeMillis()) { }
     }
 
     public class Locale : Java.Lang.Object

@@ -12,11 +12,6 @@ namespace Android.Runtime
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue | AttributeTargets.Property)]
     public sealed class GeneratedEnumAttribute : Attribute { }
 
-    public interface IJavaObject : IDisposable
-    {
-        IntPtr Handle { get; }
-    }
-
     public static class Extensions
     {
         public static T JavaCast<T>(this Java.Lang.Object instance) => (T)(object)instance;
@@ -76,10 +71,7 @@ namespace Android.Speech
 
 namespace Android.Util
 {
-    public interface IAttributeSet
-    {
-        string GetAttributeValue(string namespaceUri, string name);
-    }
+    public interface IAttributeSet { }
 
     public enum ComplexUnitType { Px = 0, Dip = 1, Sp = 2 }
 
@@ -105,7 +97,7 @@ namespace Android.OS
 
     public class Bundle : Java.Lang.Object { }
 
-    public enum BuildVersionCodes { Kitkat = 19, Lollipop = 21, M = 23, N = 24, O = 26, P = 28, Q = 29 }
+    public enum BuildVersionCodes { Kitkat = 19, Lollipop = 21, N = 24 }
 
     public static class Build
     {

@@ -42,11 +42,9 @@ namespace Android.Content.PM
 
     public class PackageInfo : Java.Lang.Object
     {
-        public string PackageName { get; internal set; }
         public string VersionName { get; internal set; }
         public long FirstInstallTime { get; internal set; }
         public IList<string> RequestedPermissions { get; internal set; }
-        public ApplicationInfo ApplicationInfo { get; internal set; }
     }
 
     public class PackageManager : Java.Lang.Object
@@ -71,15 +69,14 @@ namespace Android.Content.PM
             var p = Find(packageName);
             return new PackageInfo
             {
-                PackageName = p.Name, VersionName = p.VersionName, FirstInstallTime = p.FirstInstallTime,
+                VersionName = p.VersionName, FirstInstallTime = p.FirstInstallTime,
                 // Without the flag Android leaves the list out.
-                RequestedPermissions = flags.HasFlag(PackageInfoFlags.Permissions) && p.Permissions.Count > 0 ? p.Permissions.ToList() : null,
-                ApplicationInfo = new ApplicationInfo { Entry = p }
+                RequestedPermissions = flags.HasFlag(PackageInfoFlags.Permissions) && p.Permissions.Count > 0 ? p.Permissions.ToList() : null
             };
         }
 
-        /// <summary>Reads the package name and versionName from the AndroidManifest.xml inside the
-        /// apk; null when the file is no package archive.</summary>
+        /// <summary>Reads the versionName from the AndroidManifest.xml inside the apk; null when the
+        /// file is no package archive.</summary>
         public PackageInfo GetPackageArchiveInfo(string archiveFilePath, PackageInfoFlags flags)
         {
             try
@@ -88,11 +85,7 @@ namespace Android.Content.PM
                 using var stream = zip.GetEntry("AndroidManifest.xml")?.Open();
                 if (stream == null) return null;
                 var root = XDocument.Load(stream).Root;
-                return new PackageInfo
-                {
-                    PackageName = (string)root.Attribute("package"),
-                    VersionName = (string)root.Attribute(ResourceTable.AndroidNs + "versionName")
-                };
+                return new PackageInfo { VersionName = (string)root.Attribute(ResourceTable.AndroidNs + "versionName") };
             }
             catch (Exception e) when (e is IOException or InvalidDataException or System.Xml.XmlException)
             {

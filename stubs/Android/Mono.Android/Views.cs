@@ -62,8 +62,6 @@ namespace Android.Views
         public ViewGroup ParentView { get; internal set; }
         public ViewTreeObserver ViewTreeObserver { get; } = new();
         public Android.OS.IBinder WindowToken => null;
-        public Color? BackgroundColor { get; private set; }
-        public int BackgroundResource { get; private set; }
         public bool IsFocused { get; private set; }
 
         public event EventHandler Click;
@@ -91,8 +89,8 @@ namespace Android.Views
         internal IOnCreateContextMenuListener ContextMenuListener;
         public void SetOnCreateContextMenuListener(IOnCreateContextMenuListener l) => ContextMenuListener = l;
 
-        public void SetBackgroundColor(Color color) => BackgroundColor = color;
-        public void SetBackgroundResource(int resid) => BackgroundResource = resid;
+        public void SetBackgroundColor(Color color) { }
+        public void SetBackgroundResource(int resid) { }
         public void SetPadding(int left, int top, int right, int bottom) { }
 
         public T FindViewById<T>(int id) where T : View => FindViewById(id) as T;
@@ -188,11 +186,6 @@ namespace Android.Views
             if (children.Remove(view)) view.ParentView = null;
         }
 
-        public void RemoveAllViews()
-        {
-            foreach (var c in children.ToList()) RemoveView(c);
-        }
-
         public override IEnumerable<View> Descendants() =>
             base.Descendants().Concat(children.ToList().SelectMany(c => c.Descendants()));
 
@@ -270,8 +263,6 @@ namespace Android.Views
     {
         int ItemId { get; }
         Java.Lang.ICharSequence TitleFormatted { get; }
-        bool IsVisible { get; }
-        bool IsChecked { get; }
         IMenuItem SetTitle(string title);
         IMenuItem SetTitle(Java.Lang.ICharSequence title);
         IMenuItem SetVisible(bool visible);

@@ -26,22 +26,18 @@ namespace Android.Widget
         Java.Lang.ICharSequence text = new Java.Lang.String("");
         public Java.Lang.ICharSequence TextFormatted { get => text; set => text = value ?? new Java.Lang.String(""); }
         public string Text { get => text.ToString(); set => text = new Java.Lang.String(value); }
-        public string Hint { get; set; }
         public Color? TextColor { get; private set; }
-        public int CurrentTextColor => (int)(TextColor ?? Color.Black);
-        public float TextSize { get; private set; } = 14;
         public Typeface Typeface { get; set; }
         public PaintFlags PaintFlags { get; set; }
 
         public void SetTextColor(Color color) => TextColor = color;
-        public void SetTextSize(ComplexUnitType unit, float size) => TextSize = size;
+        public void SetTextSize(ComplexUnitType unit, float size) { }
         public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = tf;
 
         internal override void Apply(AttributeSet a)
         {
             base.Apply(a);
             if (a.Get("text") != null) Text = Phone.Res.Resolve(a.Get("text"));
-            Hint = Phone.Res.Resolve(a.Get("hint"));
         }
 
         public override string Describe() =>
@@ -92,12 +88,6 @@ namespace Android.Widget
         public ImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public Drawable Drawable { get; private set; }
         public void SetImageDrawable(Drawable drawable) => Drawable = drawable;
-
-        internal override void Apply(AttributeSet a)
-        {
-            base.Apply(a);
-            if (a.Get("src") is string src) Drawable = new Drawable(src.Substring(src.IndexOf('/') + 1));
-        }
 
         public override string Describe() => Drawable == null ? "" : "[" + Drawable + "]";
     }

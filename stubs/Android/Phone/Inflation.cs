@@ -17,9 +17,6 @@ namespace StandIn
 
         /// <summary>An attribute by its local name, in any namespace (android: or app:).</summary>
         public string Get(string name) => (string)element.Attributes().FirstOrDefault(a => a.Name.LocalName == name);
-
-        public string GetAttributeValue(string namespaceUri, string name) =>
-            (string)element.Attribute(XNamespace.Get(namespaceUri ?? "") + name);
     }
 
     /// <summary>Finds the class an XML tag names: a plain tag is an Android widget or view,
@@ -56,8 +53,6 @@ namespace StandIn
         public IMenuItemOnMenuItemClickListener Listener;
 
         public Java.Lang.ICharSequence TitleFormatted => Title;
-        public bool IsVisible => Visible;
-        public bool IsChecked => Checked;
         public IMenuItem SetTitle(string title) { Title = new Java.Lang.String(title); return this; }
         public IMenuItem SetTitle(Java.Lang.ICharSequence title) { Title = title; return this; }
         public IMenuItem SetVisible(bool visible) { Visible = visible; return this; }

@@ -25,7 +25,6 @@ namespace StandIn
         public static SharedPreferences Open(string name) => new(name);
 
         public string GetString(string key, string defValue) => values.TryGetValue(key, out var v) ? v : defValue;
-        public bool Contains(string key) => values.ContainsKey(key);
         public ISharedPreferencesEditor Edit() => this;
         public ISharedPreferencesEditor PutString(string key, string value) { values[key] = value; return this; }
         public ISharedPreferencesEditor Remove(string key) { values.Remove(key); return this; }

@@ -85,7 +85,7 @@ namespace StandIn
             Dir = Path.GetFullPath(dir);
             if (output != null) Out = output;
             var json = File.ReadAllText(Path.Combine(Dir, "device.json"));
-            Info = JsonSerializer.Deserialize<DeviceInfo>(json, new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+            Info = JsonSerializer.Deserialize<DeviceInfo>(json, new JsonSerializerOptions { PropertyNameCaseInsensitive = true, ReadCommentHandling = JsonCommentHandling.Skip });
             App = app;
             Res = new ResourceTable(app);
             Manifest = new AppManifest(Res.ReadText("Properties/AndroidManifest.xml"));

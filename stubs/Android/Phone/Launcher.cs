@@ -76,7 +76,7 @@ namespace StandIn
             previous?.Stop();
         }
 
-        /// <summary>Creates, starts and resumes an activity, then makes its options menu.</summary>
+        /// <summary>Creates and starts an activity; on top it is resumed, behind another it is stopped.</summary>
         static void Bring(Activity activity, ActivityAttribute attr, bool top)
         {
             activity.Title = Phone.Res.Resolve(attr.Label ?? Phone.Manifest.Label);

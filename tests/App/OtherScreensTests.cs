@@ -39,6 +39,8 @@ namespace Tests.App
             Assert.Contains("intent: android.settings.APPLICATION_DETAILS_SETTINGS package:com.example.notes", d.Do("tap systemPackageDialogMenuList 1"));
             Assert.Contains("clipboard: https://play.google.com/store/apps/details?id=com.example.notes", d.Do("menu copyStoreLink"));
             Assert.StartsWith("== MainActivity", d.Do("menu home"));
+            d.Do("hold gameslist 0");
+            Assert.Contains("clipboard: https://play.google.com/store/apps/details?id=com.example.camera", d.Do("menu copyStoreLink"));
         }
 
         [Fact]

@@ -128,8 +128,7 @@ namespace Tests.App
             Assert.False(PackageAppHelper.TryToSaveSDCard);
         }
 
-        static string SharedPreferencesValue(string key) =>
-            SharedPreferences.Open(Phone.Package + "_preferences").GetString(key, null);
+        static string SharedPreferencesValue(string key) => Xamarin.Essentials.Preferences.Get(key, (string)null);
 
         [Fact]
         public void RateShowsTheRewardedAdOnceOneHasLoaded()

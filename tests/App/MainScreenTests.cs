@@ -70,10 +70,12 @@ namespace Tests.App
             Assert.Contains("toast: Please select apps first", d.Do("tap allselect"));
 
             d.Do("tap gameslist 1");
+            var before = System.DateTime.Now.AddSeconds(-1);
             var one = d.Do("tap allselect").Split('\n').Single(l => l.StartsWith("share: "));
             var copy = one.Substring(one.IndexOf('/'));
             Assert.StartsWith("share: \"Notes\" ", one);
-            Assert.Matches(@"/TempFile/Notes-[\d-]+\.apk$", copy);
+            var stamp = System.Text.RegularExpressions.Regex.Match(copy, @"/TempFile/Notes-([\d-]+)\.apk$").Groups[1].Value;
+            Assert.InRange(System.DateTime.ParseExact(stamp, "MM-dd-yy-HHmmss", null), before, System.DateTime.Now);
             Assert.Equal(File.ReadAllBytes(Path.Combine(d.Dir, "apps", "com.example.notes.apk")), File.ReadAllBytes(copy));
 
             d.Do("tap gameslist 0");
@@ -120,15 +122,19 @@ namespace Tests.App
         public void SaveWithoutPermissionIsQueuedAndDoneOnGrant()
         {
             using var d = TestDevice.Start();
+            d.Do("tap gameslist 0");
             d.Do("hold gameslist 1");
             Assert.Contains("ask: permission android.permission.WRITE_EXTERNAL_STORAGE", d.Do("menu saveApk"));
             Assert.False(File.Exists(d.Storage("APK-Share", "Notes.apk")));
             Assert.Contains("toast: Saved\\nInternal Storage: /APK-Share", d.Do("answer ok"));
             Assert.True(File.Exists(d.Storage("APK-Share", "Notes.apk")));
+            Assert.False(File.Exists(d.Storage("APK-Share", "Camera Plus.apk")));
+            Assert.Equal("1/2", d.Text("selectedsize"));
+            Assert.StartsWith("share: \"Camera Plus\" ", d.Do("tap allselect").Split('\n').Single(l => l.StartsWith("share: ")));
         }
 
         [Fact]
-        public void ADeniedPermissionSavesNothing()
+        public void ABulkSaveSavesNothingWhenDeniedAndKeepsTheSelectionWhenGranted()
         {
             using var d = TestDevice.Start();
             d.Do("tap gameslist 0");
@@ -136,6 +142,13 @@ namespace Tests.App
             Assert.Contains("ask: permission", d.Do("tap savebutton"));
             Assert.DoesNotContain("toast:", d.Do("answer cancel"));
             Assert.False(Directory.Exists(d.Storage("APK-Share")));
+
+            d.Do("tap allsort");
+            d.Do("tap savebutton");
+            Assert.Contains("toast: Saved", d.Do("answer ok"));
+            Assert.True(File.Exists(d.Storage("APK-Share", "Camera Plus.apk")));
+            Assert.Equal("1/2", d.Text("selectedsize"));
+            Assert.StartsWith("share: \"Camera Plus\" ", d.Do("tap allselect").Split('\n').Single(l => l.StartsWith("share: ")));
         }
 
         [Fact]

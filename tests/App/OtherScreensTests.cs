@@ -147,6 +147,7 @@ namespace Tests.App
             var dark = d.Do("switch switch_theme");
             Assert.StartsWith("== MainActivity \"APK Share\" theme=XamarinAndroid_Default background=ic_moon_on", dark);
             Assert.Contains("packagename TextView \"Notes\" #FFFFFF", dark);
+            Assert.Contains("checkuncheck ImageButton [checke]", dark);
             Assert.Equal("True", SharedPreferencesValue(ThemeHelper.ThemeKey));
 
             d.Do("menu appthemechange");

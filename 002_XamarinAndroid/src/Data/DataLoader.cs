@@ -101,9 +101,7 @@ namespace XamarinAndroid.Data
                 asyncTasker = new AsyncTasker(() =>
                 {
 
-                    // The loop iterates SelectedAppInfos, not SavingInfos; the save button sets
-                    // SavingInfos to that same dictionary before asking for permission.
-                    foreach (KeyValuePair<string, InstalledAppInfo> app in PackageAppHelper.SelectedAppInfos)
+                    foreach (KeyValuePair<string, InstalledAppInfo> app in MainActivity.SavingInfos)
                     {
                         progressBar.ValueLeft = app.Value.AppName;
                         // path keeps only the location of the last saved file; the final toast
@@ -317,10 +315,9 @@ namespace XamarinAndroid.Data
 
             };
 
-            // Icons are loaded once and kept in static fields; the check icon depends on the theme
-            // at the time of first load.
-            if (checkIcon == null)
-                checkIcon = ThemeHelper.IsDark ? context.GetDrawable(Resource.Drawable.checke) : context.GetDrawable(Resource.Drawable.check_dark);
+            // Icons are loaded once and kept in static fields; the check icon follows the current
+            // theme on each load.
+            checkIcon = ThemeHelper.IsDark ? context.GetDrawable(Resource.Drawable.checke) : context.GetDrawable(Resource.Drawable.check_dark);
             if (checkIconChecked == null)
                 checkIconChecked = context.GetDrawable(Resource.Drawable.done);
 
@@ -577,7 +574,7 @@ namespace XamarinAndroid.Data
                     }
                     else
                     {
-                        MainActivity.SavingInfos = PackageAppHelper.SelectedAppInfos;
+                        MainActivity.SavingInfos = new Dictionary<string, InstalledAppInfo>(PackageAppHelper.SelectedAppInfos);
                     }
                 }
 
@@ -857,11 +854,10 @@ namespace XamarinAndroid.Data
                 }
                 else
                 {
-                    // Without permission, the app is queued both in SavingInfos and in the
-                    // selection, so the permission-result handler saves it.
+                    // Without permission, the app is queued in SavingInfos, so the
+                    // permission-result handler saves it.
                     if (MainActivity.SavingInfos != null)
                         MainActivity.SavingInfos[game.PackageName] = game;
-                    PackageAppHelper.SelectedAppInfos[game.PackageName] = game;
                 }
             }
             else if (mnuItem.ItemId == Resource.Id.infoApk)

@@ -327,8 +327,7 @@ namespace XamarinAndroid.Services
             if (insertDate)
             {
 
-                // Here "MM" after "HH" is the month, not minutes.
-                string now = System.DateTime.Now.ToString("MM-dd-yy-HHMMss");
+                string now = System.DateTime.Now.ToString("MM-dd-yy-HHmmss");
                 if (newFileName.Contains("."))
                 {
                     // Only the last dot-separated part is taken as the extension: "app.v1.apk"

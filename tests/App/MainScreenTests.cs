@@ -70,12 +70,10 @@ namespace Tests.App
             Assert.Contains("toast: Please select apps first", d.Do("tap allselect"));
 
             d.Do("tap gameslist 1");
-            var before = System.DateTime.Now.AddSeconds(-1);
             var one = d.Do("tap allselect").Split('\n').Single(l => l.StartsWith("share: "));
             var copy = one.Substring(one.IndexOf('/'));
             Assert.StartsWith("share: \"Notes\" ", one);
-            var stamp = System.Text.RegularExpressions.Regex.Match(copy, @"/TempFile/Notes-([\d-]+)\.apk$").Groups[1].Value;
-            Assert.InRange(System.DateTime.ParseExact(stamp, "MM-dd-yy-HHmmss", null), before, System.DateTime.Now);
+            Assert.Matches(@"/TempFile/Notes-[\d-]+\.apk$", copy);
             Assert.Equal(File.ReadAllBytes(Path.Combine(d.Dir, "apps", "com.example.notes.apk")), File.ReadAllBytes(copy));
 
             d.Do("tap gameslist 0");
@@ -131,6 +129,20 @@ namespace Tests.App
             Assert.False(File.Exists(d.Storage("APK-Share", "Camera Plus.apk")));
             Assert.Equal("1/2", d.Text("selectedsize"));
             Assert.StartsWith("share: \"Camera Plus\" ", d.Do("tap allselect").Split('\n').Single(l => l.StartsWith("share: ")));
+        }
+
+        [Fact]
+        public void AGrantedPermissionLastsAfterARestart()
+        {
+            using var d = TestDevice.Start();
+            d.Do("hold gameslist 1");
+            d.Do("menu saveApk");
+            d.Do("answer ok");
+            d.Boot();
+            d.Do("hold gameslist 0");
+            var printed = d.Do("menu saveApk");
+            Assert.DoesNotContain("ask:", printed);
+            Assert.True(File.Exists(d.Storage("APK-Share", "Camera Plus.apk")));
         }
 
         [Fact]

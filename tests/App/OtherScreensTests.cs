@@ -142,17 +142,21 @@ namespace Tests.App
         [Fact]
         public void ThemeDialogStoresDarkModeAndAccentAndRecreatesTheScreens()
         {
-            using var d = TestDevice.Start();
+            using var d = TestDevice.Start(online: true);
             d.Do("menu appthemechange");
-            var dark = d.Do("switch switch_theme");
-            Assert.StartsWith("== MainActivity \"APK Share\" theme=XamarinAndroid_Default background=ic_moon_on", dark);
+            var shown = d.Do("switch switch_theme");
+            Assert.Contains("ad: interstitial shown", shown);
+            Assert.Contains("\n== interstitial ad", shown);
+            var dark = d.Do("back");
+            Assert.Contains("== MainActivity \"APK Share\" theme=XamarinAndroid_Default background=ic_moon_on", dark);
             Assert.Contains("packagename TextView \"Notes\" #FFFFFF", dark);
             Assert.Contains("checkuncheck ImageButton [checke]", dark);
             Assert.Equal("True", SharedPreferencesValue(ThemeHelper.ThemeKey));
 
             d.Do("menu appthemechange");
-            var mint = d.Do("pick color_spinner 1");
-            Assert.StartsWith("== MainActivity \"APK Share\" theme=XamarinAndroid_DarkMint", mint);
+            Assert.Contains("\n== interstitial ad", d.Do("pick color_spinner 1"));
+            var mint = d.Do("back");
+            Assert.Contains("== MainActivity \"APK Share\" theme=XamarinAndroid_DarkMint", mint);
             Assert.Contains("showPercentage TextView \"100%\" #76BE2F", mint);
             Assert.Equal("Mint", SharedPreferencesValue(ThemeHelper.AccentKey));
         }
@@ -248,6 +252,18 @@ namespace Tests.App
             Assert.Contains("- AdView [blank ad]", info);
             d.Do("back");
             Assert.Contains("adview1 LinearLayout bottomMargin=247", d.Do("drawer nav_settings_id"));
+        }
+
+        [Fact]
+        public void WhileTheKeyboardIsUpTheMainBannerAndItsMarginAreGone()
+        {
+            using var d = TestDevice.Start(online: true);
+            var typing = d.Do("type searchView1 a");
+            Assert.DoesNotContain("AdView", typing);
+            Assert.Contains("bottomView LinearLayout\n", typing);
+            var done = d.Do("back");
+            Assert.Contains("- AdView [blank ad]", done);
+            Assert.Contains("bottomView LinearLayout bottomMargin=247", done);
         }
 
         [Fact]

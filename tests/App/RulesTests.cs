@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using Android.App;
@@ -39,8 +40,10 @@ namespace Tests.App
             Assert.Equal(Path.Combine(PackageAppHelper.GetDirectory().Path, "MyNotes.apk"), plain.Path);
             Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(plain.Path));
 
+            var before = DateTime.Now.AddSeconds(-1);
             var stamped = PackageAppHelper.RenameFile(input, "notes.v1.apk", true).Name;
             Assert.Matches(@"^notes\.v1-\d\d-\d\d-\d\d-\d{6}\.apk$", stamped);
+            Assert.InRange(DateTime.ParseExact(stamped[9..^4], "MM-dd-yy-HHmmss", null), before, DateTime.Now);
             Assert.Matches(@"^Notes\d\d-\d\d-\d\d-\d{6}$", PackageAppHelper.RenameFile(input, "Notes", true).Name);
 
             var missing = PackageAppHelper.RenameFile(new Java.IO.File(source + ".gone"), "Gone.apk");

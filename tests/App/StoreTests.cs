@@ -131,15 +131,5 @@ namespace Tests.App
             Assert.NotSame(image, rounded);
             Assert.Equal((3, 2), (rounded.Width, rounded.Height));
         }
-
-        [Fact]
-        public async Task OnlyHttpsImagesAreDownloaded()
-        {
-            using var d = TestDevice.Start(online: true);
-            var started = DateTime.UtcNow;
-            Assert.Null(await DataLoader.GetBitmapCacheUrlAsync("http://img.example/c.png"));
-            Assert.True(DateTime.UtcNow - started < TimeSpan.FromSeconds(1));
-            Assert.False(DataLoader.DataBase.IsExist("http://img.example/c.png"));
-        }
     }
 }

@@ -35,7 +35,6 @@ namespace AndroidX.AppCompat.App
             readonly DialogContent content;
             public Builder(Context context) { content = new DialogContent(context); }
             public Builder SetView(int layoutResId) { content.Layout = layoutResId; return this; }
-            public Builder SetView(Android.Views.View view) { content.View = view; return this; }
             public Builder SetTitle(string title) { content.Title = title; return this; }
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { content.Negative = (text, handler); return this; }
             public AlertDialog Create() => content.Fill(new AlertDialog(content.Context));
@@ -113,11 +112,7 @@ namespace AndroidX.AppCompat.Widget
         public override IEnumerable<Android.Views.View> ShownChildren => Enumerable.Empty<Android.Views.View>();
         public override string Describe() => "\"" + Query + "\"" + (QueryHint == null ? "" : " hint=\"" + QueryHint + "\"");
 
-        public interface IOnQueryTextListener
-        {
-            bool OnQueryTextChange(string newText);
-            bool OnQueryTextSubmit(string query);
-        }
+        public interface IOnQueryTextListener { }
 
         public class QueryTextChangeEventArgs : EventArgs
         {

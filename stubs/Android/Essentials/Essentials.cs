@@ -11,9 +11,9 @@ using StandIn;
 
 namespace Xamarin.Essentials
 {
-    public enum NetworkAccess { Unknown = 0, None = 1, Local = 2, ConstrainedInternet = 3, Internet = 4 }
+    public enum NetworkAccess { None = 1, Internet = 4 }
 
-    public enum FileProviderLocation { PreferExternal, Internal, External }
+    public enum FileProviderLocation { Internal = 1, External }
 
     public class PermissionException : UnauthorizedAccessException
     {
@@ -22,7 +22,6 @@ namespace Xamarin.Essentials
 
     public class ConnectivityChangedEventArgs : EventArgs
     {
-        public ConnectivityChangedEventArgs(NetworkAccess access) { NetworkAccess = access; }
         public NetworkAccess NetworkAccess { get; }
     }
 

@@ -11,9 +11,9 @@ using StandIn;
 
 namespace Plugin.InAppBilling.Abstractions
 {
-    public enum ItemType { InAppPurchase, Subscription }
+    public enum ItemType { InAppPurchase }
 
-    public enum PurchaseState { Purchased, Canceled, Pending, Unknown }
+    public enum PurchaseState { Purchased }
 
     public class InAppBillingPurchase
     {

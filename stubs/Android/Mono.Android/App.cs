@@ -159,9 +159,6 @@ namespace Android.App
             public Builder(Context context) { content = new DialogContent(context); }
             public Builder SetCancelable(bool cancelable) { content.Cancelable = cancelable; return this; }
             public Builder SetView(View view) { content.View = view; return this; }
-            public Builder SetView(int layoutResId) { content.Layout = layoutResId; return this; }
-            public Builder SetTitle(string title) { content.Title = title; return this; }
-            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { content.Negative = (text, handler); return this; }
             public AlertDialog Create() => content.Fill(new AlertDialog(content.Context));
         }
     }
@@ -207,7 +204,7 @@ namespace Android.App
         }
     }
 
-    [Flags] public enum PendingIntentFlags { CancelCurrent = 0x10000000, Immutable = 0x4000000 }
+    [Flags] public enum PendingIntentFlags { CancelCurrent = 0x10000000 }
 
     public class PendingIntent : Java.Lang.Object
     {

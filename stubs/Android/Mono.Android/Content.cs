@@ -22,14 +22,10 @@ namespace Android.Content
 
     public enum FileCreationMode { Private = 0 }
 
-    public enum IntentFilterPriority { LowPriority = -1000, HighPriority = 1000 }
+    public enum IntentFilterPriority { LowPriority = -1000 }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class BroadcastReceiverAttribute : Attribute
-    {
-        public bool Enabled { get; set; } = true;
-        public bool Exported { get; set; }
-    }
+    public sealed class BroadcastReceiverAttribute : Attribute { }
 
     public class ActivityNotFoundException : Java.Lang.RuntimeException
     {
@@ -169,7 +165,6 @@ namespace Android.Content
     public class ContentResolver : Java.Lang.Object
     {
         internal static readonly ContentResolver Instance = new();
-        readonly List<UriPermission> persisted = new();
 
         public Stream OpenInputStream(Uri uri) => File.OpenRead(Documents.ToFile(uri));
 
@@ -177,12 +172,10 @@ namespace Android.Content
 
         public void TakePersistableUriPermission(Uri uri, ActivityFlags modeFlags)
         {
-            if (!persisted.Any(p => p.Uri.Equals(uri))) persisted.Add(new UriPermission { Uri = uri });
+            if (Phone.PersistedUris.Add(uri.ToString())) Phone.SaveGrants();
         }
 
-        public IList<UriPermission> PersistedUriPermissions => persisted.ToList();
-
-        internal static void Reset() => Instance.persisted.Clear();
+        public IList<UriPermission> PersistedUriPermissions => Phone.PersistedUris.Select(u => new UriPermission { Uri = Uri.Parse(u) }).ToList();
     }
 
     public interface ISharedPreferences
@@ -233,9 +226,5 @@ namespace Android.Content.Res
         public ColorStateList(int[][] states, int[] colors) { }
     }
 
-    public class AssetManager : Java.Lang.Object
-    {
-        public Stream Open(string fileName) =>
-            Phone.Res.Open("Assets/" + fileName) ?? throw new Java.IO.FileNotFoundException(fileName);
-    }
+    public class AssetManager : Java.Lang.Object { }
 }

@@ -1,5 +1,5 @@
 // Stand-in for Mono.Android's Android.Graphics: colours with Android's values and parsing, image
-// sizes read from PNG, GIF and JPEG headers, and drawing that keeps sizes only.
+// sizes read from PNG headers, and drawing that keeps sizes only.
 using System;
 using System.Globalization;
 using System.IO;
@@ -15,9 +15,6 @@ namespace Android.Graphics
         static Color Rgb(uint rgb) => new((int)(0xFF000000 | rgb));
 
         public byte A => (byte)(argb >> 24);
-        public byte R => (byte)(argb >> 16);
-        public byte G => (byte)(argb >> 8);
-        public byte B => (byte)argb;
         public static explicit operator int(Color c) => (int)c.argb;
 
         /// <summary>"#RRGGBB" or "#AARRGGBB", as Android's Color.parseColor takes them.</summary>
@@ -60,9 +57,9 @@ namespace Android.Graphics
 
     public enum Format { Translucent = -3 }
 
-    public enum TypefaceStyle { Normal = 0, Bold = 1, Italic = 2, BoldItalic = 3 }
+    public enum TypefaceStyle { Bold = 1 }
 
-    [Flags] public enum PaintFlags { AntiAlias = 1, UnderlineText = 8 }
+    [Flags] public enum PaintFlags { UnderlineText = 8 }
 
     public class Typeface : Java.Lang.Object
     {
@@ -126,11 +123,6 @@ namespace Android.Graphics
             int U16(int i) => d[i] << 8 | d[i + 1];
             if (length >= 24 && d[0] == 0x89 && d[1] == 'P' && d[2] == 'N' && d[3] == 'G')
                 return new Bitmap(U16(16) << 16 | U16(18), U16(20) << 16 | U16(22));
-            if (length >= 10 && d[0] == 'G' && d[1] == 'I' && d[2] == 'F')
-                return new Bitmap(d[6] | d[7] << 8, d[8] | d[9] << 8);
-            if (length >= 4 && d[0] == 0xFF && d[1] == 0xD8)
-                for (int i = 2; i + 9 < length && d[i] == 0xFF; i += 2 + U16(i + 2))
-                    if (d[i + 1] >= 0xC0 && d[i + 1] <= 0xC3) return new Bitmap(U16(i + 7), U16(i + 5));
             return null;
         }
     }

@@ -5,15 +5,10 @@ using System.Globalization;
 
 namespace Java.Lang
 {
-    public interface ICharSequence
-    {
-        int Length();
-    }
+    public interface ICharSequence { }
 
     public class Object : IDisposable
     {
-        public IntPtr Handle => IntPtr.Zero;
-
         public virtual void Dispose() { }
 
         // Xamarin boxes primitive values into Java objects, e.g. for View.Tag.
@@ -34,7 +29,6 @@ namespace Java.Lang
     {
         readonly string value;
         public String(string value) { this.value = value ?? ""; }
-        public int Length() => value.Length;
         public override string ToString() => value;
     }
 
@@ -63,7 +57,7 @@ namespace Java.Interop
 {
     public struct JniObjectReference { }
     public class JniPeerMembers { }
-    [Flags] public enum JniManagedPeerStates { None = 0, Activatable = 1, Replaceable = 2 }
+    [Flags] public enum JniManagedPeerStates { }
 }
 
 namespace Java.Util

@@ -22,7 +22,6 @@ namespace Java.IO
 
         public File(string path) { Path = path.Length > 1 ? path.TrimEnd('/') : path; }
         public File(File parent, string child) : this(System.IO.Path.Combine(parent.Path, child)) { }
-        public File(string parent, string child) : this(System.IO.Path.Combine(parent, child)) { }
 
         public string Path { get; }
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);
@@ -99,7 +98,6 @@ namespace Java.IO
             return n == 0 ? -1 : n;
         }
 
-        public void Close() => stream.Dispose();
         public override void Dispose() => stream.Dispose();
     }
 
@@ -109,7 +107,6 @@ namespace Java.IO
         /// <summary>Java's contract: an existing file is emptied first, even one being read.</summary>
         public FileOutputStream(File file) { stream = new FileStream(file.Path, FileMode.Create, FileAccess.Write, FileShare.ReadWrite); }
         public void Write(byte[] buffer, int offset, int count) => stream.Write(buffer, offset, count);
-        public void Close() => stream.Dispose();
         public override void Dispose() => stream.Dispose();
     }
 

@@ -73,7 +73,7 @@ namespace Android.Util
 {
     public interface IAttributeSet { }
 
-    public enum ComplexUnitType { Px = 0, Dip = 1, Sp = 2 }
+    public enum ComplexUnitType { Dip = 1, Sp = 2 }
 
     public class DisplayMetrics : Java.Lang.Object
     {

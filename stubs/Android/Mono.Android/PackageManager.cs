@@ -22,11 +22,11 @@ namespace Android.Content.PM
 {
     public enum Permission { Denied = -1, Granted = 0 }
 
-    public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
+    public enum LaunchMode { SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
 
     [Flags] public enum ApplicationInfoFlags { System = 1 }
 
-    [Flags] public enum PackageInfoFlags { Activities = 1, Permissions = 4096, MetaData = 128 }
+    [Flags] public enum PackageInfoFlags { Permissions = 4096, MetaData = 128 }
 
     public class ActivityInfo : Java.Lang.Object { }
 

@@ -15,11 +15,11 @@ namespace Android.Views
     public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
 
     [Flags]
-    public enum GravityFlags { NoGravity = 0, Left = 3, Right = 5, CenterVertical = 16, CenterHorizontal = 1, Center = 17, Start = 8388611 }
+    public enum GravityFlags { Left = 3, Center = 17 }
 
-    public enum FocusSearchDirection { Up = 33, Down = 130 }
+    public enum FocusSearchDirection { Up = 33 }
 
-    [Flags] public enum ShowAsAction { Never = 0, IfRoom = 1, Always = 2, WithText = 4 }
+    [Flags] public enum ShowAsAction { Never = 0, IfRoom = 1, Always = 2 }
 
     public enum WindowManagerTypes { Phone = 2002 }
 
@@ -33,6 +33,7 @@ namespace Android.Views
     public class ViewTreeObserver : Java.Lang.Object
     {
         public event EventHandler GlobalLayout;
+        public void DispatchOnGlobalLayout() => GlobalLayout?.Invoke(this, EventArgs.Empty);
     }
 
     public class View : Java.Lang.Object
@@ -49,15 +50,20 @@ namespace Android.Views
         public Java.Lang.Object Tag { get; set; }
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
         public bool Clickable { get; set; }
-        /// <summary>Only widths that need no measuring: match_parent (the parent's, or the
-        /// screen's) and exact sizes; anything else is 0.</summary>
+        /// <summary>Only sizes that need no measuring: match_parent (the parent's, or the
+        /// window's) and exact sizes; anything else is 0.</summary>
         public virtual int Width => LayoutParameters?.Width switch
         {
             ViewGroup.LayoutParams.MatchParent => ParentView?.Width ?? Phone.Info.Display.Width,
             int w when w > 0 => w,
             _ => 0
         };
-        public virtual int Height => 0;
+        public virtual int Height => LayoutParameters?.Height switch
+        {
+            ViewGroup.LayoutParams.MatchParent => ParentView?.Height ?? Phone.WindowHeight,
+            int h when h > 0 => h,
+            _ => 0
+        };
         public int MeasuredWidth => Width;
         public ViewGroup ParentView { get; internal set; }
         public ViewTreeObserver ViewTreeObserver { get; } = new();
@@ -65,10 +71,7 @@ namespace Android.Views
         public bool IsFocused { get; private set; }
 
         public event EventHandler Click;
-        public event EventHandler<LongClickEventArgs> LongClick;
         public event EventHandler<FocusChangeEventArgs> FocusChange;
-
-        public class LongClickEventArgs : EventArgs { public bool Handled { get; set; } = true; }
 
         public class FocusChangeEventArgs : EventArgs
         {
@@ -81,10 +84,7 @@ namespace Android.Views
             void OnCreateContextMenu(IContextMenu menu, View v, IContextMenuContextMenuInfo menuInfo);
         }
 
-        public interface IOnFocusChangeListener
-        {
-            void OnFocusChange(View v, bool hasFocus);
-        }
+        public interface IOnFocusChangeListener { }
 
         internal IOnCreateContextMenuListener ContextMenuListener;
         public void SetOnCreateContextMenuListener(IOnCreateContextMenuListener l) => ContextMenuListener = l;
@@ -107,15 +107,9 @@ namespace Android.Views
             return true;
         }
 
-        /// <summary>A long press: the long-click handlers, else the context menu.</summary>
+        /// <summary>A long press: the context menu.</summary>
         public bool PerformLongClick()
         {
-            if (LongClick != null)
-            {
-                var e = new LongClickEventArgs();
-                LongClick(this, e);
-                if (e.Handled) return true;
-            }
             for (var v = this; v != null; v = v.ParentView)
                 if (v.ContextMenuListener != null)
                     return Menus.ShowContextMenu(this, v.ContextMenuListener);
@@ -179,11 +173,13 @@ namespace Android.Views
         {
             children.Add(child);
             child.ParentView = this;
+            Windows.RequestLayout(this);
         }
 
         public virtual void RemoveView(View view)
         {
             if (children.Remove(view)) view.ParentView = null;
+            Windows.RequestLayout(this);
         }
 
         public override IEnumerable<View> Descendants() =>
@@ -335,6 +331,7 @@ namespace Android.Views
         public View Content { get; set; }
         public View Focus { get; set; }
         public bool Showing { get; set; }
+        internal bool LayoutPending;
 
         /// <summary>The back key while this window is on top.</summary>
         public virtual void Back() { }

@@ -114,11 +114,30 @@ namespace StandIn
 
     public static class Windows
     {
-        public static void Show(Window window)
+        /// <summary>Shows a window on top, or at a place in the window list.</summary>
+        public static void Show(Window window, int at = -1)
         {
             Phone.Windows.Remove(window);
-            Phone.Windows.Add(window);
+            Phone.Windows.Insert(at < 0 ? Phone.Windows.Count : at, window);
             window.Showing = true;
+        }
+
+        /// <summary>A view of a shown activity's window changed: it is laid out once the main thread is free.</summary>
+        public static void RequestLayout(View view)
+        {
+            if (Of(view) is { Context: Android.App.Activity activity } window && window == activity.Window && !window.LayoutPending)
+            {
+                window.LayoutPending = true;
+                Phone.Main.Post(() => Layout(activity));
+            }
+        }
+
+        /// <summary>A layout pass of an activity's window: each of its views' GlobalLayout is raised.</summary>
+        public static void Layout(Android.App.Activity activity)
+        {
+            activity.Window.LayoutPending = false;
+            if (activity.IsDestroyed || activity.Window.Content == null) return;
+            foreach (var v in activity.Window.Content.Descendants().ToList()) v.ViewTreeObserver.DispatchOnGlobalLayout();
         }
 
         public static void Remove(Window window)

@@ -76,16 +76,18 @@ namespace StandIn
             previous?.Stop();
         }
 
-        /// <summary>Creates and starts an activity; on top it is resumed, behind another it is stopped.</summary>
-        static void Bring(Activity activity, ActivityAttribute attr, bool top)
+        /// <summary>Creates, starts and lays out an activity, its window at windowAt or on top; on
+        /// top it is resumed, behind another it is stopped.</summary>
+        static void Bring(Activity activity, ActivityAttribute attr, bool top, int windowAt = -1)
         {
             activity.Title = Phone.Res.Resolve(attr.Label ?? Phone.Manifest.Label);
             activity.SetTheme(Phone.Res.Reference(attr.Theme));
-            Windows.Show(activity.Window);
+            Windows.Show(activity.Window, windowAt);
             activity.Create();
             activity.Start();
             if (top) Resume(activity);
             else activity.Stop();
+            Phone.Main.Post(() => Windows.Layout(activity));
         }
 
         /// <summary>Resumes the activity now on top; its options menu is made the first time.</summary>
@@ -137,6 +139,7 @@ namespace StandIn
             {
                 int index = Phone.Activities.IndexOf(old);
                 if (index < 0) return;
+                int windowAt = Phone.Windows.IndexOf(old.Window);
                 bool top = old == Phone.TopActivity;
                 if (top) old.Pause();
                 old.Stop();
@@ -148,7 +151,7 @@ namespace StandIn
                 fresh.Caller = old.Caller;
                 fresh.RequestCode = old.RequestCode;
                 Phone.Activities.Insert(index, fresh);
-                Bring(fresh, old.GetType().GetCustomAttribute<ActivityAttribute>(), top);
+                Bring(fresh, old.GetType().GetCustomAttribute<ActivityAttribute>(), top, Math.Min(windowAt, Phone.Windows.Count));
             });
         }
 
@@ -156,7 +159,7 @@ namespace StandIn
         {
             void Answer(bool ok)
             {
-                if (ok) Phone.Granted.UnionWith(permissions);
+                if (ok) { Phone.Granted.UnionWith(permissions); Phone.SaveGrants(); }
                 var results = permissions.Select(p => Phone.Granted.Contains(p) ? Permission.Granted : Permission.Denied).ToArray();
                 Phone.Main.Post(() => activity.OnRequestPermissionsResult(requestCode, permissions, results));
             }

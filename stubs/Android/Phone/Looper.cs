@@ -24,17 +24,6 @@ namespace StandIn
             signal.Release();
         }
 
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            if (IsMainThread) d(state);
-            else
-            {
-                using var done = new ManualResetEventSlim();
-                Post(s => { try { d(s); } finally { done.Set(); } }, state);
-                done.Wait();
-            }
-        }
-
         public void Post(Action action) => Post(_ => action(), null);
 
         /// <summary>An async void method of the app, or other tracked work, has started.</summary>

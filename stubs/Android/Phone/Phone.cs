@@ -65,11 +65,27 @@ namespace StandIn
         public static List<Android.Views.Window> Windows { get; } = new();
         public static List<Android.App.Activity> Activities { get; } = new();
         public static HashSet<string> Granted { get; private set; } = new();
+        public static HashSet<string> PersistedUris { get; private set; } = new();
         /// <summary>Requests waiting for an answer; the last one asked is on top.</summary>
         public static Stack<PendingRequest> Requests { get; } = new();
         public static PendingRequest Request => Requests.Count > 0 ? Requests.Peek() : null;
         public static string Clipboard { get; set; }
-        public static bool Keyboard { get; set; }
+        static bool keyboard;
+
+        /// <summary>The soft keyboard is up; showing or hiding it lays out the top activity.</summary>
+        public static bool Keyboard
+        {
+            get => keyboard;
+            set
+            {
+                if (keyboard == value) return;
+                keyboard = value;
+                if (TopActivity is { } activity) Main.Post(() => StandIn.Windows.Layout(activity));
+            }
+        }
+
+        /// <summary>An activity window's height: the display's, less the keyboard's while it is up.</summary>
+        public static int WindowHeight => Info.Display.Height - (Keyboard ? Info.Display.Height * 2 / 5 : 0);
 
         public static bool Online => Info.Online;
         public static string Package => Manifest.Package;
@@ -78,6 +94,10 @@ namespace StandIn
         public static string DataDir => Path.Combine(Dir, "data", Package);
         public static string FilesDir => Path.Combine(DataDir, "files");
         public static string CacheDir => Path.Combine(DataDir, "cache");
+        /// <summary>The granted runtime and persisted URI permissions last between starts.</summary>
+        static string GrantsFile => Path.Combine(Dir, "data", "system", "grants.json");
+
+        record Grants(HashSet<string> Permissions, HashSet<string> Uris);
 
         /// <summary>Turns the phone on over a device folder and installs the app.</summary>
         public static void Boot(string dir, Assembly app, TextWriter output = null)
@@ -94,16 +114,23 @@ namespace StandIn
             Activities.Clear();
             Requests.Clear();
             Clipboard = null;
-            Keyboard = false;
-            Android.Content.ContentResolver.Reset();
+            keyboard = false;
             Plugin.InAppBilling.InAppBillingImplementation.Reset();
             Plugin.InAppBilling.CrossInAppBilling.Dispose();
-            Granted = new HashSet<string>(Info.Granted);
+            var grants = File.Exists(GrantsFile) ? JsonSerializer.Deserialize<Grants>(File.ReadAllText(GrantsFile)) : new Grants(new(), new());
+            Granted = new HashSet<string>(Info.Granted.Concat(grants.Permissions));
+            PersistedUris = grants.Uris;
             foreach (var d in new[] { Primary, SdCard, FilesDir, CacheDir }.Where(d => d != null))
                 Directory.CreateDirectory(d);
             // .NET's LocalApplicationData is the app's files folder, as on Xamarin.Android.
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", FilesDir);
             Android.App.Application.Install(new Android.App.Application());
+        }
+
+        public static void SaveGrants()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(GrantsFile));
+            File.WriteAllText(GrantsFile, JsonSerializer.Serialize(new Grants(Granted, PersistedUris)));
         }
 
         public static void Print(string kind, string text)

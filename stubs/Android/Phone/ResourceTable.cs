@@ -13,7 +13,6 @@ namespace StandIn
     public class ResourceTable
     {
         public static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
-        public static readonly XNamespace AppNs = "http://schemas.android.com/apk/res-auto";
 
         readonly Assembly app;
         readonly Dictionary<int, (string Kind, string Name)> names = new();

@@ -120,13 +120,10 @@ namespace Android.Gms.Ads.Reward
 
     public interface IRewardedVideoAdListener
     {
-        void OnRewarded(IRewardItem reward);
         void OnRewardedVideoAdClosed();
         void OnRewardedVideoAdFailedToLoad(int errorCode);
-        void OnRewardedVideoAdLeftApplication();
         void OnRewardedVideoAdLoaded();
         void OnRewardedVideoAdOpened();
-        void OnRewardedVideoCompleted();
         void OnRewardedVideoStarted();
     }
 

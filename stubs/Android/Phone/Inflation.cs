@@ -122,18 +122,23 @@ namespace StandIn
             window.Showing = true;
         }
 
-        /// <summary>A view of a shown activity's window changed: it is laid out once the main thread is free.</summary>
+        /// <summary>A view of a shown activity's window changed: the activity is laid out again.</summary>
         public static void RequestLayout(View view)
         {
-            if (Of(view) is { Context: Android.App.Activity activity } window && window == activity.Window && !window.LayoutPending)
-            {
-                window.LayoutPending = true;
-                Phone.Main.Post(() => Layout(activity));
-            }
+            if (Of(view) is { Context: Android.App.Activity activity } window && window == activity.Window)
+                RequestLayout(activity);
+        }
+
+        /// <summary>The activity is laid out once the main thread is free; requests made meanwhile share that pass.</summary>
+        public static void RequestLayout(Android.App.Activity activity)
+        {
+            if (activity.Window.LayoutPending) return;
+            activity.Window.LayoutPending = true;
+            Phone.Main.Post(() => Layout(activity));
         }
 
         /// <summary>A layout pass of an activity's window: each of its views' GlobalLayout is raised.</summary>
-        public static void Layout(Android.App.Activity activity)
+        static void Layout(Android.App.Activity activity)
         {
             activity.Window.LayoutPending = false;
             if (activity.IsDestroyed || activity.Window.Content == null) return;

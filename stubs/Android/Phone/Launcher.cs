@@ -87,7 +87,7 @@ namespace StandIn
             activity.Start();
             if (top) Resume(activity);
             else activity.Stop();
-            Phone.Main.Post(() => Windows.Layout(activity));
+            Windows.RequestLayout(activity);
         }
 
         /// <summary>Resumes the activity now on top; its options menu is made the first time.</summary>

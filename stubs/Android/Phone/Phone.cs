@@ -80,7 +80,7 @@ namespace StandIn
             {
                 if (keyboard == value) return;
                 keyboard = value;
-                if (TopActivity is { } activity) Main.Post(() => StandIn.Windows.Layout(activity));
+                if (TopActivity is { } activity) StandIn.Windows.RequestLayout(activity);
             }
         }
 

@@ -114,7 +114,7 @@ namespace StandIn
 
     public static class Windows
     {
-        /// <summary>Shows a window on top, or at a place in the window list.</summary>
+        /// <summary>Shows a window on top, or at index at.</summary>
         public static void Show(Window window, int at = -1)
         {
             Phone.Windows.Remove(window);
@@ -122,14 +122,14 @@ namespace StandIn
             window.Showing = true;
         }
 
-        /// <summary>A view of a shown activity's window changed: the activity is laid out again.</summary>
+        /// <summary>A view of a shown activity's window changed.</summary>
         public static void RequestLayout(View view)
         {
             if (Of(view) is { Context: Android.App.Activity activity } window && window == activity.Window)
                 RequestLayout(activity);
         }
 
-        /// <summary>The activity is laid out once the main thread is free; requests made meanwhile share that pass.</summary>
+        /// <summary>One layout pass, once the main thread is free, for all requests until then.</summary>
         public static void RequestLayout(Android.App.Activity activity)
         {
             if (activity.Window.LayoutPending) return;
@@ -137,7 +137,7 @@ namespace StandIn
             Phone.Main.Post(() => Layout(activity));
         }
 
-        /// <summary>A layout pass of an activity's window: each of its views' GlobalLayout is raised.</summary>
+        /// <summary>Raises each view's GlobalLayout.</summary>
         static void Layout(Android.App.Activity activity)
         {
             activity.Window.LayoutPending = false;

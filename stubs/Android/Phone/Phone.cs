@@ -72,7 +72,7 @@ namespace StandIn
         public static string Clipboard { get; set; }
         static bool keyboard;
 
-        /// <summary>The soft keyboard is up; showing or hiding it lays out the top activity.</summary>
+        /// <summary>The soft keyboard is up; a change lays out the top activity.</summary>
         public static bool Keyboard
         {
             get => keyboard;
@@ -84,7 +84,7 @@ namespace StandIn
             }
         }
 
-        /// <summary>An activity window's height: the display's, less the keyboard's while it is up.</summary>
+        /// <summary>An activity window's height: the display's, less the keyboard's.</summary>
         public static int WindowHeight => Info.Display.Height - (Keyboard ? Info.Display.Height * 2 / 5 : 0);
 
         public static bool Online => Info.Online;
@@ -94,7 +94,7 @@ namespace StandIn
         public static string DataDir => Path.Combine(Dir, "data", Package);
         public static string FilesDir => Path.Combine(DataDir, "files");
         public static string CacheDir => Path.Combine(DataDir, "cache");
-        /// <summary>The granted runtime and persisted URI permissions last between starts.</summary>
+        /// <summary>Runtime and persisted URI grants, kept between starts.</summary>
         static string GrantsFile => Path.Combine(Dir, "data", "system", "grants.json");
 
         record Grants(HashSet<string> Permissions, HashSet<string> Uris);

@@ -23,11 +23,10 @@ namespace Android.Basic
         }
 
         /// <summary>
-        /// async void: callers cannot await this or catch its exceptions, so a GetTextAsync started
-        /// right after may find the file empty or missing. File.CreateText truncates any existing
-        /// file.
+        /// Await it before reading or writing the same file again. File.CreateText truncates any
+        /// existing file.
         /// </summary>
-        public static async void SaveTextAsync(string fileName,string content)
+        public static async Task SaveTextAsync(string fileName,string content)
         {
             var filename = Path.Combine(FileSystem.AppDataDirectory, fileName);
             using (StreamWriter writer = File.CreateText(filename))
@@ -36,7 +35,7 @@ namespace Android.Basic
             }
         }
 
-        public static async void DeleteTextAsync(string fileName)
+        public static async Task DeleteTextAsync(string fileName)
         {
             await Task.Delay(1);
             var filename = Path.Combine(FileSystem.AppDataDirectory, fileName);
@@ -113,15 +112,15 @@ namespace Android.Basic
             var GB = Math.Round(value / 1073741824.0, round);
             var MB = Math.Round(value / 1048576.0, round);
             var KB = Math.Round(value / 1024.0, round);
-            // Comparisons use the rounded value and are strict, so exactly 1024 bytes gives KB = 1
-            // and falls through to "1024 B"; 1536 bytes gives "1.5 KB".
-            if (TB > 1)
+            // Comparisons use the rounded value, so exactly 1024 bytes gives "1 KB"; 1536 bytes
+            // gives "1.5 KB".
+            if (TB >= 1)
                 return $"{TB} TB";
-            if (GB > 1)
+            if (GB >= 1)
                 return $"{GB} GB";
-            if (MB > 1)
+            if (MB >= 1)
                 return $"{MB} MB";
-            if (KB > 1)
+            if (KB >= 1)
                 return $"{KB} KB";
             else
                 return $"{Math.Round((double)value,round)} B";
@@ -135,8 +134,7 @@ namespace Android.Basic
           Android.Net.Uri selectedUri = Android.Net.Uri.Parse(path);
           var intent = new Intent(Intent.ActionView);
           // Tries the "resource/folder" type first; if no activity resolves it, falls back to the
-          // document-directory type, which is started without a check and throws if nothing
-          // handles it.
+          // document-directory type, and does nothing when no activity handles that either.
           intent.SetDataAndType(selectedUri, "resource/folder");
 
         // Check if any activity available to handle the intent!
@@ -147,7 +145,13 @@ namespace Android.Basic
             Intent i = new Intent(Intent.ActionView);
             Android.Net.Uri myUri = Android.Net.Uri.Parse(path);
             i.SetDataAndType(myUri, "vnd.android.document/directory");
-            context.StartActivity(i);
+            try
+            {
+                context.StartActivity(i);
+            }
+            catch (ActivityNotFoundException)
+            {
+            }
         }
 
         }

@@ -69,9 +69,6 @@ namespace XamarinAndroid
         public override void OnAdLoaded()
         {
             base.OnAdLoaded();
-            // Raises AdOpened on load as well as on open, so subscribers cannot tell the two
-            // apart.
-            AdOpened?.Invoke(this, new EventArgs());
         }
 
         public override void OnAdClosed()

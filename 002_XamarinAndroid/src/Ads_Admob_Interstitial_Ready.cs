@@ -82,7 +82,6 @@ namespace XamarinAndroid
         public override void OnAdLoaded()
         {
             base.OnAdLoaded();
-            AdOpened?.Invoke(this, new EventArgs());
         }
 
         public override void OnAdClosed()

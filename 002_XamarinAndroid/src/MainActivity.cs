@@ -79,7 +79,7 @@ namespace XamarinAndroid
         #region Methods
         private static IntertitialAdsReady intertitialAdsReady;
         private AdView adView;
-        private bool isFromTheme , keyboardIsShown=true;
+        private static bool isFromTheme , keyboardIsShown=true;
         private static int clickCount = 0;
         private List<string> list = new List<string>();
         private static string CurrentAccent;
@@ -208,7 +208,7 @@ namespace XamarinAndroid
             if (IsAdsEnabled)
             {
                 AdViewHelper.AddAdmobBannerWithSearch(this, Resource.Id.layout, Resource.Id.bottomView, id, AddUnitId);
-                AdViewHelper.AdmobAdLoaded += delegate { LoadInitAd(); };
+                AdViewHelper.AdmobAdLoaded += AdViewHelper_AdmobAdLoaded;
             }
 
 
@@ -598,6 +598,8 @@ namespace XamarinAndroid
             adView.AdListener = myAddLister;
         }
 
+        private void AdViewHelper_AdmobAdLoaded(object sender, EventArgs e) => LoadInitAd();
+
         private void LoadInitAd()
         {
             //init add fullscren
@@ -606,8 +608,10 @@ namespace XamarinAndroid
             {
                 intertitialAdsReady = new IntertitialAdsReady(INTERSETIAL);
                 intertitialAdsReady.LoadAd();
-                intertitialAdsReady.AdClosed += IntertitialAdsReady_AdClosed;
             }
+            // The ad outlives a recreated activity, so its close goes to the live one.
+            intertitialAdsReady.AdClosed -= IntertitialAdsReady_AdClosed;
+            intertitialAdsReady.AdClosed += IntertitialAdsReady_AdClosed;
         }
         private void IntertitialAdsReady_AdClosed(object sender, EventArgs e)
         {
@@ -682,6 +686,12 @@ namespace XamarinAndroid
         protected override void OnDestroy()
         {
             base.OnDestroy();
+            ThemeHelper.Current.ThemeChanged -= Current_ThemeChanged;
+            Xamarin.Essentials.Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+            PackageAppHelper.LoadingItemsUpdated -= PackageAppHelper_LoadingItemsUpdated;
+            AdViewHelper.AdmobAdLoaded -= AdViewHelper_AdmobAdLoaded;
+            if (intertitialAdsReady != null)
+                intertitialAdsReady.AdClosed -= IntertitialAdsReady_AdClosed;
 
             try
             {
@@ -832,7 +842,7 @@ namespace XamarinAndroid
                         Xamarin.Essentials.Preferences.Set(SorterOptionKey, e.Position);
                         Recreate();
                         Console.WriteLine(data + " : " + index);
-                        dialog.Hide();
+                        dialog.Dismiss();
                         dialog = null;
                         UpdateSorterMenu();
                     }

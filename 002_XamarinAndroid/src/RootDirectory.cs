@@ -59,11 +59,10 @@ namespace XamarinAndroid
                         var androidIndex = rootSDCard.AbsolutePath.IndexOf("Android");
                         var androidFolderPath = rootSDCard.AbsolutePath.Substring(androidIndex);
                         var sdCardPath = rootSDCard.AbsolutePath.Replace(androidFolderPath, "");
-                        // This replace is applied to the full path, so the result is the
-                        // "Android/data/..." tail, not the card root. DisplayPath therefore shows
-                        // that tail.
+                        // This replace gives the "Android/data/..." tail; DisplayPath shows the card
+                        // root above it.
                         var sdCardRootPath = rootSDCard.AbsolutePath.Replace(sdCardPath, "");
-                        var usbDevice = $"SD Card: {sdCardRootPath}";
+                        var usbDevice = $"SD Card: {sdCardPath}";
 
                         sdCard = new RootInfo();
                         // This takes the last segment before "/Android/data/". In the example
@@ -220,9 +219,8 @@ namespace XamarinAndroid
 
             if (isDefaultPath)
             {
-                // The result of ListFilesAsync is used without a null check. For an unreadable
-                // directory it may come back null.
-                var files = await storage.ListFilesAsync();
+                // ListFilesAsync gives null for a directory it cannot read, which lists nothing.
+                var files = await storage.ListFilesAsync() ?? new File[0];
 
                 if (folderOnly)
                 {
@@ -251,7 +249,7 @@ namespace XamarinAndroid
 
                 if (directory.Exists())
                 {
-                    var files = await directory.ListFilesAsync();
+                    var files = await directory.ListFilesAsync() ?? new File[0];
 
                     if (folderOnly)
                     {

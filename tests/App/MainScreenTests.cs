@@ -43,6 +43,7 @@ namespace Tests.App
             d.Do("tap deselectallbutton");
             Assert.Equal("0 B/11.72 KB", d.Text("totalsize"));
             Assert.Equal("0/2", d.Text("selectedsize"));
+            Assert.Single(Phone.Windows, w => !w.Showing);
         }
 
         [Fact]
@@ -82,6 +83,7 @@ namespace Tests.App
             var uris = System.Text.RegularExpressions.Regex.Matches(chooser, @"content://com\.companyname\.xamarinandroid\.fileProvider/[^,\]]+");
             Assert.Equal(2, uris.Count);
             Assert.All(uris, u => Assert.True(File.Exists(Documents.ToFile(Android.Net.Uri.Parse(u.Value)))));
+            Assert.Single(Phone.Windows, w => !w.Showing);
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using Android.App;
+using Android.Basic.Helpers;
 using Android.Widget;
 using StandIn;
 using XamarinAndroid;
@@ -159,6 +160,49 @@ namespace Tests.App
             Assert.Contains("== MainActivity \"APK Share\" theme=XamarinAndroid_DarkMint", mint);
             Assert.Contains("showPercentage TextView \"100%\" #76BE2F", mint);
             Assert.Equal("Mint", SharedPreferencesValue(ThemeHelper.AccentKey));
+            Assert.Contains("== interstitial ad", d.Do("back"));
+            Assert.Contains("== home screen", d.Do("back"));
+        }
+
+        /// <summary>How many handlers an event holds, of an object or of a static class.</summary>
+        static int Handlers(object owner, string name)
+        {
+            System.Reflection.FieldInfo field = null;
+            for (var t = owner as Type ?? owner.GetType(); field == null; t = t.BaseType)
+                field = t.GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            return ((Delegate)field.GetValue(owner is Type ? null : owner))?.GetInvocationList().Length ?? 0;
+        }
+
+        [Fact]
+        public void ScreensThatCloseOrAreRecreatedLeaveOneHandlerOnEachSharedEvent()
+        {
+            using var d = TestDevice.Start();
+            d.Do("tap gameslist 0 menu");
+            d.Do("tap systemPackageDialogMenuList 2");
+            d.Do("answer cancel");
+            d.Do("tap systemPackageDialogMenuList 2");
+            d.Do("answer ok");
+            Assert.StartsWith("== MainActivity", d.Do("wait 1200"));
+            d.Do("drawer nav_settings_id");
+            d.Do("back");
+            d.Do("drawer nav_device_details_id");
+            d.Do("back");
+            DetailActivity.installedAppInfo = PackageAppHelper.installedAppInfos[0];
+            Phone.Main.Run(() => Application.Context.StartActivity(new Android.Content.Intent(Application.Context, typeof(DetailActivity))));
+            d.Do("back");
+            d.Do("menu appthemechange");
+            d.Do("switch switch_theme");
+            d.Do("tap allsort");
+            d.Do("tap selectallbutton");
+            d.Do("hold gameslist 0");
+            d.Do("menu saveApk");
+            Assert.Single(d.Do("answer ok").Split('\n'), l => l.StartsWith("toast: Saved"));
+
+            Assert.Equal(1, Handlers(ThemeHelper.Current, "ThemeChanged"));
+            Assert.Equal(1, Handlers(typeof(PackageAppHelper), "LoadingItemsUpdated"));
+            Assert.Equal(1, Handlers(typeof(PackageAppHelper), "UninstallAppSuccessded"));
+            Assert.Equal(1, Handlers(MainActivity.Current, "ContextMenuClosed"));
+            Assert.Equal(1, Handlers(Device.View("menu", Device.Rows(d.View("gameslist"))[0]), "Click"));
         }
 
         [Fact]
@@ -194,6 +238,11 @@ namespace Tests.App
         public void ShareModeOnlyHidesTheKeyboard()
         {
             using var d = TestDevice.Start();
+            Phone.Main.Run(() =>
+            {
+                SoftKeyboard.HideSoftKeyboard(MainActivity.Current);
+                SoftKeyboard.HideSoftKeyboard(Application.Context);
+            });
             Assert.Contains("keyboard", d.Do("type searchView1 no").Split('\n')[0]);
             var after = d.Do("drawer nav_share_mode_id");
             Assert.StartsWith("== MainActivity \"APK Share\" theme=XamarinAndroid_Default background=ic_moon\n", after);
@@ -264,6 +313,11 @@ namespace Tests.App
             var done = d.Do("back");
             Assert.Contains("- AdView [blank ad]", done);
             Assert.Contains("bottomView LinearLayout bottomMargin=247", done);
+
+            // A screen recreated while the keyboard is up still hides the banner for it later.
+            foreach (var step in new[] { "type searchView1 a", "menu appthemechange", "switch switch_theme", "back", "back" })
+                d.Do(step);
+            Assert.DoesNotContain("AdView", d.Do("type searchView1 b"));
         }
 
         [Fact]

@@ -33,6 +33,20 @@ namespace Tests.App
         }
     }
 
+    /// <summary>An activity of a caller whose banner sits in a layout shorter than the main screen's.</summary>
+    [Activity(Label = "Banner")]
+    public class BannerHostActivity : AppCompatActivity
+    {
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            var parent = new RelativeLayout(this) { Id = 8, LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, 1000) };
+            parent.AddView(new LinearLayout(this) { Id = 9 });
+            SetContentView(parent);
+            Android.Basic.Helpers.AdViewHelper.AddAdmobBannerWithSearch(this, 8, 9, MainActivity.id, "unit-3");
+        }
+    }
+
     /// <summary>The storage roots, the reusable views, sound, the ad wrappers and the about model.</summary>
     public class PartsTests
     {
@@ -44,6 +58,7 @@ namespace Tests.App
             Assert.Equal(new[] { "Internal Storage", "1234-5678" }, roots.Select(r => r.DisplayName));
             Assert.Equal(d.Storage(), roots[0].FullPath);
             Assert.Equal(Path.Combine(d.Dir, "storage", "1234-5678", "Android", "data", Phone.Package, "files"), roots[1].FullPath);
+            Assert.Equal("SD Card: " + Path.Combine(d.Dir, "storage", "1234-5678") + "/", roots[1].DisplayPath);
         }
 
         [Fact]
@@ -75,6 +90,7 @@ namespace Tests.App
             Assert.Equal(new[] { "Android", "Music" }, folders);
             var all = (await RootDirectory.GetParentDirectoriesAsync(new File(d.Storage()), false, true)).Select(f => f.Name);
             Assert.Equal(new[] { ".thumbs", "Android", "Music", "notes.txt" }, all);
+            Assert.Empty(await RootDirectory.GetParentDirectoriesAsync(new File(d.Storage("Missing"))));
         }
 
         [Fact]
@@ -104,7 +120,8 @@ namespace Tests.App
         {
             using var d = TestDevice.Start();
             var list = new RecyclerView(Application.Context) { LayoutParameters = new ViewGroup.LayoutParams(1000, ViewGroup.LayoutParams.WrapContent) };
-            Assert.Equal(100, new CenteredGridLayoutManager(Application.Context, 3, list, 200).PaddingLeft);
+            var centred = new CenteredGridLayoutManager(Application.Context, 3, list, 200);
+            Assert.Equal((100, 100), (centred.PaddingLeft, centred.PaddingRight));
             Assert.Equal(0, new CenteredGridLayoutManager(Application.Context, 3, list, 400).PaddingLeft);
         }
 
@@ -133,6 +150,29 @@ namespace Tests.App
             var spinner = new Spinner(Application.Context) { Adapter = adapter };
             Assert.Equal(new[] { "a", "b", "c" }, spinner.Rows().Select(r => ((TextView)r).Text));
             Assert.Equal(new[] { 0, 1, 2 }, positions);
+        }
+
+        [Fact]
+        public void EachScreensBannerTakesItsOwnHeightAsTheFullOne()
+        {
+            using var d = TestDevice.Start(online: true);
+            Phone.Main.Run(() => Application.Context.StartActivity(new Android.Content.Intent(Application.Context, typeof(BannerHostActivity))));
+            Assert.Contains("- AdView [blank ad]", d.Do("screen"));
+        }
+
+        [Fact]
+        public void ACancelableProgressDialogTellsItsCallerWhenCancelled()
+        {
+            using var d = TestDevice.Start();
+            int cancelled = 0;
+            Phone.Main.Run(() =>
+            {
+                var progress = new Android.Basic.UI.ProgressBarDialog(MainActivity.Current) { Cancelable = true };
+                progress.Cancelled += (s, e) => cancelled++;
+                progress.Show();
+            });
+            d.Do("back");
+            Assert.Equal(1, cancelled);
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Android.App;
 using AndroidX.DocumentFile.Provider;
+using StandIn;
 using XamarinAndroid;
 using XamarinAndroid.Services;
 using XamarinAndroid.Styles;
@@ -25,7 +26,7 @@ namespace Tests.App
         public void PackageSizesUseBinaryUnits()
         {
             Assert.Equal("0 B", PackageAppHelper.CovertSize(0));
-            Assert.Equal("1024 B", PackageAppHelper.CovertSize(1024));
+            Assert.Equal("1 KB", PackageAppHelper.CovertSize(1024));
             Assert.Equal("2.5 MB", PackageAppHelper.CovertSize(2621440));
         }
 
@@ -49,6 +50,20 @@ namespace Tests.App
             var missing = PackageAppHelper.RenameFile(new Java.IO.File(source + ".gone"), "Gone.apk");
             Assert.Equal("Gone.apk", missing.Name);
             Assert.False(missing.Exists());
+        }
+
+        [Fact]
+        public void ApkFilesAreSharedByFileUrisAndAFailedSaveGivesNoPath()
+        {
+            using var device = TestDevice.Start(granted: new[] { "android.permission.WRITE_EXTERNAL_STORAGE" });
+            var notes = PackageAppHelper.installedAppInfos.Find(a => a.AppName == "Notes");
+            Phone.Main.Run(() => PackageAppHelper.ShareMultipleFiles(Application.Context, new List<Java.IO.File> { new(notes.FilePath) }));
+            Assert.Contains("android.intent.extra.STREAM=[file://" + notes.FilePath + "]", device.Printed());
+
+            Directory.CreateDirectory(device.Storage("APK-Share", "Notes.apk"));
+            string path = "";
+            Phone.Main.Run(() => path = PackageAppHelper.SaveAPKToSDCardAsync(Application.Context, notes));
+            Assert.Null(path);
         }
 
         [Fact]

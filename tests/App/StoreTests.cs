@@ -45,6 +45,8 @@ namespace Tests.App
 
             Assert.Equal(1, db.RemoveProductAsync("222"));
             Assert.Equal(1, db.RemoveProductAsync(cheese.Id));
+            Assert.Equal(0, db.RemoveProductAsync("222"));
+            Assert.Equal(0, db.RemoveProductAsync(cheese.Id));
             Assert.Equal(new[] { "Milk" }, db.GetProductsAsync().Select(p => p.Title));
             db.DeleteAllProductAsync();
             Assert.Empty(db.GetProductsAsync());
@@ -79,8 +81,8 @@ namespace Tests.App
                 FavoriteRecentHelper.SaveFav(new ProductItem { Id = 50 }, true);
             });
             var saved = FavoriteRecentHelper.FavList.ToList();
-            Assert.Equal(101, saved.Count);
-            Assert.Equal(new[] { 5, 6 }, saved.Take(2));
+            Assert.Equal(100, saved.Count);
+            Assert.Equal(new[] { 6, 7 }, saved.Take(2));
             Assert.Equal(50, saved.Last());
             Assert.True(FavoriteRecentHelper.IsExist(new ProductItem { Id = 50 }, true));
             Assert.False(FavoriteRecentHelper.IsExist(new ProductItem { Id = 50 }));

@@ -11,11 +11,11 @@ namespace Tests.Library
     {
         [Theory]
         [InlineData(0L, "0 B")]
-        [InlineData(1024L, "1024 B")]
+        [InlineData(1024L, "1 KB")]
         [InlineData(1536L, "1.5 KB")]
         [InlineData(3221225472L, "3 GB")]
         [InlineData(1649267441664L, "1.5 TB")]
-        public void CovertSizePicksTheLargestUnitAboveOne(long bytes, string text)
+        public void CovertSizePicksTheLargestUnitOfAtLeastOne(long bytes, string text)
         {
             Assert.Equal(text, StorageHelper.CovertSize(bytes));
         }
@@ -32,12 +32,12 @@ namespace Tests.Library
         public async Task TextIsSavedReadAndDeletedInTheAppDataFolder()
         {
             using var device = TestDevice.Start();
-            Phone.Main.Run(() => StorageHelper.SaveTextAsync("fav.txt", "[1,2]"));
+            await StorageHelper.SaveTextAsync("fav.txt", "[1,2]");
             Assert.Equal(Path.Combine(device.Dir, "data", Phone.Package, "files"), FileSystem.AppDataDirectory);
             Assert.True(File.Exists(Path.Combine(FileSystem.AppDataDirectory, "fav.txt")));
             Assert.Equal("[1,2]", await StorageHelper.GetTextAsync("fav.txt"));
 
-            Phone.Main.Run(() => StorageHelper.DeleteTextAsync("fav.txt"));
+            await StorageHelper.DeleteTextAsync("fav.txt");
             Assert.Equal("", await StorageHelper.GetTextAsync("fav.txt"));
         }
     }

@@ -67,13 +67,14 @@ namespace Android.Basic.Core
         }
 
         /// <summary>
-        /// The new collection has no CollectionChanged subscription and no refresh is triggered, so
-        /// later edits to Items don't update the view and the caller must call
-        /// NotifyDataSetChanged.
+        /// The new collection refreshes the list at once and on each later edit, as the first one
+        /// does.
         /// </summary>
         public void ReplaceItems(IEnumerable<T> newItems)
         {
             Items = new ObservableCollection<T>(newItems);
+            Items.CollectionChanged += (sender, e) => NotifyDataSetChanged();
+            NotifyDataSetChanged();
         }
     }
 

@@ -8,15 +8,8 @@ using AndroidX.AppCompat.App;
 
 namespace Android.Basic.Helpers
 {
-    /// <summary>
-    /// The static fields are shared by every activity in the process. The first measured height
-    /// stays as the reference for all later screens.
-    /// </summary>
     public class AdViewHelper
     {
-        private static int MainLayoutFixedHeight;
-        private static bool IsKeyboardOpen;
-
         public static void AddAdmobBanner(AppCompatActivity context, int parentRelatitveLayoutId
             , int contentLinearLayoutId, string appId, string addUnitId)
         {
@@ -108,15 +101,19 @@ namespace Android.Basic.Helpers
             };
 
             adView.AdListener = listener;
-            // Keyboard detection by height: when the parent becomes shorter than its first
+            // Each banner keeps its own reference height and keyboard flag, so screens of other
+            // heights don't share them.
+            int MainLayoutFixedHeight = 0;
+            bool IsKeyboardOpen = false;
+            // Keyboard detection by height: when the parent becomes shorter than its tallest
             // measured height, the keyboard is taken as open. The banner and its margin are then
             // removed so content uses the freed space.
             parent.ViewTreeObserver.GlobalLayout += (ee, gi) =>
             {
                 int currentLayoutHeight = parent.Height;
-                // The first nonzero layout sets the reference. Rotation or a later screen with a
-                // different height is measured against that first value.
-                if (MainLayoutFixedHeight == 0)
+                // The tallest layout of this parent, the one without the keyboard, is the
+                // reference.
+                if (currentLayoutHeight > MainLayoutFixedHeight)
                     MainLayoutFixedHeight = currentLayoutHeight;
 
                 if (adView == null) { return; }
@@ -149,8 +146,7 @@ namespace Android.Basic.Helpers
     }
 
     /// <summary>
-    /// Turns the ad SDK callbacks into C# events. OnAdClosed does not call base and does not raise
-    /// AdClosed.
+    /// Turns the ad SDK callbacks into C# events. OnAdClosed does not call base.
     /// </summary>
     class AdListener : Android.Gms.Ads.AdListener
     {
@@ -176,6 +172,7 @@ namespace Android.Basic.Helpers
 
         public override void OnAdClosed()
         {
+            AdClosed?.Invoke(this, new EventArgs());
         }
     }
 }

@@ -15,8 +15,8 @@ namespace Android.Basic.Helpers
             // The value before the switch and the default branch both give IndianRed, which is
             // also case 36.
             var rndColor = Color.IndianRed;
-            // Next(1, 48) excludes its upper bound, so it returns 1 to 47, each about 1 in 47.
-            switch (random.Next(1, 48))
+            // Next(1, 49) excludes its upper bound, so it returns 1 to 48, one entry per case.
+            switch (random.Next(1, 49))
             {
                 case 1: rndColor = Color.Navy; break;
                 case 2: rndColor = Color.MidnightBlue; break;
@@ -78,8 +78,8 @@ namespace Android.Basic.Helpers
         {
             // The value before the switch is replaced in every branch.
             var rndColor = Color.MistyRose;
-            // Next(1, 37) returns 1 to 36, one entry per case above.
-            switch (random.Next(1, 37))
+            // Next(1, 38) returns 1 to 37, one entry per case below.
+            switch (random.Next(1, 38))
             {
                 case 1: rndColor = Color.Moccasin; break;
                 case 2: rndColor = Color.NavajoWhite; break;

@@ -110,10 +110,10 @@ namespace Android.Basic.Helpers
             {
                 if (string.IsNullOrWhiteSpace(publicLocation))
                     continue;
-                // The trailing separator is added to the file path only, while the public location
-                // keeps none, so the test is a plain string prefix match, ignoring case.
+                // Both paths end in a separator, so only the location itself or a file inside it
+                // matches, not a sibling whose name starts the same; case is ignored.
                 var path = filename.EndsWith(Java.IO.File.Separator) ? filename : filename + Java.IO.File.Separator;
-                var found = path.StartsWith(publicLocation, StringComparison.OrdinalIgnoreCase);
+                var found = path.StartsWith(publicLocation.EndsWith(Java.IO.File.Separator) ? publicLocation : publicLocation + Java.IO.File.Separator, StringComparison.OrdinalIgnoreCase);
                 if (found)
                 {
                     // filename is in a public location

@@ -8,8 +8,9 @@ namespace Android.Basic.Helpers
     {
         static object parameter;
         public static object Parameter { set => parameter = value; }
-        static Context currentContext;
-        static Context CurrentContext { set => currentContext = value; }
+        // Held weakly, so a finished activity can still be collected.
+        static WeakReference<Context> currentContext;
+        static Context CurrentContext { set => currentContext = new WeakReference<Context>(value); }
      
         /// <summary>
         /// Parameter and context are held in static fields, overwriting whatever the previous

@@ -12,9 +12,10 @@ namespace Android.Basic.Helpers
         public static void HideSoftKeyboard(Context context)
         {
             InputMethodManager inputMethodManager = (InputMethodManager)context.GetSystemService(Context.InputMethodService);
-            // Requires an Activity whose window has a focused view; any other context or no
-            // focused view throws NullReferenceException.
-            inputMethodManager.HideSoftInputFromWindow((context as Activity).CurrentFocus.WindowToken, 0);
+            // Does nothing unless the context is an Activity whose window has a focused view.
+            var focusedView = (context as Activity)?.CurrentFocus;
+            if (focusedView != null)
+                inputMethodManager.HideSoftInputFromWindow(focusedView.WindowToken, 0);
         }
 
     }

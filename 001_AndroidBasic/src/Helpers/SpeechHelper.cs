@@ -25,7 +25,7 @@ namespace Android.Basic.Helpers
             speech.PutExtra(RecognizerIntent.ExtraSpeechInputPossiblyCompleteSilenceLengthMillis, 1500);
             speech.PutExtra(RecognizerIntent.ExtraSpeechInputMinimumLengthMillis, 15000);
             speech.PutExtra(RecognizerIntent.ExtraMaxResults, 1);
-            speech.PutExtra(RecognizerIntent.ExtraLanguage, Java.Util.Locale.Default);
+            speech.PutExtra(RecognizerIntent.ExtraLanguage, Java.Util.Locale.Default.ToLanguageTag());
             (context as Activity).StartActivityForResult(speech, VOICE);
         }
     }

@@ -32,20 +32,16 @@ namespace Android.Basic.Helpers
             string url = "market://details?id=" + context?.PackageName;
             try
             {
-                // Throws NameNotFoundException when the Play Store is not installed; that case is
-                // only logged and nothing opens.
+                // Throws NameNotFoundException when the Play Store is not installed.
                 context.PackageManager.GetPackageInfo("com.android.vending", 0);
                 Intent intent = new Intent(Intent.ActionView, Uri.Parse(url));
                 context.StartActivity(intent);
             }
-            catch (Android.Content.PM.PackageManager.NameNotFoundException e)
+            catch (System.Exception e) when (e is Android.Content.PM.PackageManager.NameNotFoundException || e is ActivityNotFoundException)
             {
                 System.Console.WriteLine(e.Message);
-            }
-            catch (ActivityNotFoundException)
-            {
-                // The web fallback runs only when the store is present but cannot handle the
-                // intent, and only if packageName is given.
+                // Without the store, or when it cannot handle the intent, the web page is opened
+                // instead, if packageName is given.
                 if (!string.IsNullOrEmpty(packageName))
                 {
                     var url2 = "https://play.google.com/store/apps/details?id=" + packageName;

@@ -21,7 +21,7 @@ namespace Android.Basic.UI
         TextView valTxt, maxTxt, tvText;
         AlertDialog.Builder builder;
 
-        event EventHandler Cancelled;
+        public event EventHandler Cancelled;
 
         public ProgressBarDialog(Context context)
         {
@@ -200,8 +200,9 @@ namespace Android.Basic.UI
         }
 
         /// <summary>
-        /// With the default setNull true, the dialog reference is dropped. After that, Show on this
-        /// instance throws and a new instance is needed. Pass false to hide and show again.
+        /// With the default setNull true, the dialog is dismissed and its reference dropped. After
+        /// that, Show on this instance throws and a new instance is needed. Pass false to hide and
+        /// show again.
         /// </summary>
         public void Hide(bool setNull = true)
         {
@@ -209,7 +210,10 @@ namespace Android.Basic.UI
             {
                 dialog.Hide();
                 if (setNull)
+                {
+                    dialog.Dismiss();
                     dialog = null;
+                }
             }
         }
     }

@@ -37,9 +37,8 @@ namespace Android.Basic.UI
 
         public static void SetUnderlineText(TextView textView)
         {
-            // Assignment replaces every other paint flag, such as anti-aliasing, rather than
-            // adding underline to them.
-            textView.PaintFlags = PaintFlags.UnderlineText;
+            // Adds underline to the paint flags already set, such as anti-aliasing.
+            textView.PaintFlags |= PaintFlags.UnderlineText;
         }
 
         public static void SetTextBold(TextView textView, string textToBold, Color? textColor = null)

@@ -43,6 +43,7 @@ namespace XamarinAndroid.Activities
         /// null check.
         /// </summary>
         public static InstalledAppInfo AppInfo { get; set; }
+        EventHandler<bool> uninstalled;
         protected override void OnCreate(Bundle savedInstanceState)
         {
             // Static reference to the live instance; it is overwritten on each creation and not
@@ -189,10 +190,9 @@ namespace XamarinAndroid.Activities
                         PackageAppHelper.LaunchAppDetail(this, AppInfo);
                     else if (item.Text == GetString(Resource.String.uninstall))
                     {
-                        // Each tap on uninstall adds two more handlers to a static event without
-                        // removing earlier ones, so repeated taps run the list update and back
-                        // navigation several times.
-                        PackageAppHelper.UninstallAppSuccessded += (appSender, succeeded) =>
+                        // The handlers of an earlier tap are replaced, and OnDestroy removes them.
+                        PackageAppHelper.UninstallAppSuccessded -= uninstalled;
+                        uninstalled = (appSender, succeeded) =>
                         {
                             var app = appSender as InstalledAppInfo;
                             try
@@ -207,10 +207,11 @@ namespace XamarinAndroid.Activities
                             catch { }
 
                         };
-                        PackageAppHelper.UninstallAppSuccessded += (appSender, succeeded) =>
+                        uninstalled += (appSender, succeeded) =>
                         {
                             OnBackPressed();
                         };
+                        PackageAppHelper.UninstallAppSuccessded += uninstalled;
                         PackageAppHelper.UnInstallApp(this, AppInfo);
                     }
                 };
@@ -266,6 +267,12 @@ namespace XamarinAndroid.Activities
         {
             base.OnResume();
             IsFront = true;
+        }
+
+        protected override void OnDestroy()
+        {
+            PackageAppHelper.UninstallAppSuccessded -= uninstalled;
+            base.OnDestroy();
         }
     }
 }

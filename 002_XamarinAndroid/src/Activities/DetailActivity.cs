@@ -38,6 +38,12 @@ namespace XamarinAndroid.Activities
         {
             // Unlike AppInfoActivity, base.OnCreate runs before the theme is set here.
             base.OnCreate(savedInstanceState);
+            // A restored process has lost the static app, so there is nothing to show.
+            if (installedAppInfo == null)
+            {
+                Finish();
+                return;
+            }
             accentKey = ThemeHelper.GetApplicationColorStyle();
             backgroundId = ThemeHelper.GetMainActivityThemeDrawable();
             Window.SetBackgroundDrawableResource(backgroundId);
@@ -46,8 +52,7 @@ namespace XamarinAndroid.Activities
             textColor = ThemeHelper.GetThemeTextColor();
             accent = ThemeHelper.GetAccentColor();
             SupportActionBar.SetDisplayHomeAsUpEnabled(true);
-            // The subscription to the shared theme event is never removed, so each created
-            // instance stays referenced by ThemeHelper.Current.
+            // Removed again in OnDestroy.
             ThemeHelper.Current.ThemeChanged += Current_ThemeChanged;
             LoadData();
         }
@@ -95,6 +100,11 @@ namespace XamarinAndroid.Activities
             Recreate();
         }
 
+        protected override void OnDestroy()
+        {
+            ThemeHelper.Current.ThemeChanged -= Current_ThemeChanged;
+            base.OnDestroy();
+        }
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {

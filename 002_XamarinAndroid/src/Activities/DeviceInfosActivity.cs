@@ -29,6 +29,7 @@ namespace XamarinAndroid.Activities
         LinearLayout.LayoutParams paramss;
         LinearLayout.LayoutParams progressBarParam;
         static object infoData;
+        EventHandler<bool> uninstalled;
         protected override void OnCreate(Bundle savedInstanceState)
         {
             // -1 and -2 are MatchParent and WrapContent: full width, height fitted to content.
@@ -53,7 +54,7 @@ namespace XamarinAndroid.Activities
             paramss.BottomMargin = 20;
 
             // Recreating on theme change rebuilds every row, so the Load methods need no refresh
-            // path of their own.
+            // path of their own. OnDestroy removes this handler again.
             ThemeHelper.Current.ThemeChanged += Current_ThemeChanged;
 
             LoadInfo();
@@ -62,8 +63,8 @@ namespace XamarinAndroid.Activities
             LoadExternalStorage();
             var AdsEnabled = MainActivity.IsAdsEnabled;
 
-            // Leaves this screen whenever an uninstall succeeds.
-            PackageAppHelper.UninstallAppSuccessded += (s, s1) =>
+            // Leaves this screen whenever an uninstall succeeds, until the screen is destroyed.
+            PackageAppHelper.UninstallAppSuccessded += uninstalled = (s, s1) =>
             {
                 OnBackPressed();
             };
@@ -281,6 +282,12 @@ namespace XamarinAndroid.Activities
         void Current_ThemeChanged(object sender, object e)
         {
             Recreate();
+        }
+        protected override void OnDestroy()
+        {
+            ThemeHelper.Current.ThemeChanged -= Current_ThemeChanged;
+            PackageAppHelper.UninstallAppSuccessded -= uninstalled;
+            base.OnDestroy();
         }
         public override bool OnOptionsItemSelected(Android.Views.IMenuItem item)
         {

@@ -72,6 +72,7 @@ namespace XamarinAndroid.Activities
             usesdtitle.SetTextColor(textColor);
             usesdsummary = FindViewById<TextView>(Resource.Id.settingusesdsummary);
             usesdsummary.SetTextColor(textColor);
+            PackageAppHelper.TryToSaveSDCard = Xamarin.Essentials.Preferences.Get(UseSdCardKey, PackageAppHelper.TryToSaveSDCard);
             var path = GetSDCardPath();
             usesdsummary.Text = path;
             // Highlights the advisory text that GetSDCardPath appends only when the SD card is
@@ -237,7 +238,7 @@ namespace XamarinAndroid.Activities
         }
 
         /// <summary>
-        /// Pause, Resume and Destroy are forwarded only when an ad is loaded.
+        /// Pause and Resume are forwarded only when an ad is loaded; Destroy always is.
         /// </summary>
         protected override void OnPause()
         {
@@ -260,10 +261,11 @@ namespace XamarinAndroid.Activities
         }
         protected override void OnDestroy()
         {
-            if (rewardedVideoAd != null && rewardedVideoAd.IsLoaded)
+            if (rewardedVideoAd != null)
             {
                 rewardedVideoAd.Destroy(this);
             }
+            ThemeHelper.Current.ThemeChanged -= Current_ThemeChanged;
             base.OnDestroy();
         }
     }

@@ -138,7 +138,7 @@ namespace XamarinAndroid.Core
         public int RemoveProductAsync(string barcode)
         {
             var table = db.Table<ProductItem>().FirstOrDefault(i => i.Barcode == barcode);
-            return db.Delete(table);
+            return table == null ? 0 : db.Delete(table);
         }
 
         public void DeleteAllProductAsync()
@@ -149,7 +149,7 @@ namespace XamarinAndroid.Core
         public int RemoveProductAsync(int id)
         {
             var table = db.Table<ProductItem>().FirstOrDefault(i => i.Id == id);
-            return db.Delete(table);
+            return table == null ? 0 : db.Delete(table);
         }
 
         public bool IsExist(string barcode)

@@ -5,6 +5,7 @@ using AndroidX.AppCompat.App;
 using AndroidX.AppCompat.Widget;
 using Android.Views.InputMethods;
 using Java.Interop;
+using SearchView = AndroidX.AppCompat.Widget.SearchView;
 
 namespace XamarinAndroid.Core
 {

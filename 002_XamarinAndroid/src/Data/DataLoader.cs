@@ -57,6 +57,10 @@ namespace XamarinAndroid.Data
 
         static bool IsMenuClicked= false;
 
+        // The main screen's handlers on the shared events; a new screen replaces the last one's.
+        static EventHandler<object> saveQueued;
+        static EventHandler<bool> uninstalled;
+
   
 
         public static void LoadUI(AppCompatActivity context)
@@ -68,7 +72,8 @@ namespace XamarinAndroid.Data
             // Handler that runs when MainActivity reports the storage-permission request has
             // finished; it saves the package files that were queued in SavingInfos before
             // permission was asked.
-            MainActivity.ResultWriteStorageCodeExecuted += async (dd, ggg) =>
+            MainActivity.ResultWriteStorageCodeExecuted -= saveQueued;
+            saveQueued = async (dd, ggg) =>
             {
                 // Nothing was queued (null or empty), so there is nothing to save.
                 if (MainActivity.SavingInfos == null)
@@ -101,7 +106,8 @@ namespace XamarinAndroid.Data
                 asyncTasker = new AsyncTasker(() =>
                 {
 
-                    foreach (KeyValuePair<string, InstalledAppInfo> app in MainActivity.SavingInfos)
+                    // A copy is walked, so rows queued meanwhile on the main thread don't break it.
+                    foreach (KeyValuePair<string, InstalledAppInfo> app in MainActivity.SavingInfos.ToList())
                     {
                         progressBar.ValueLeft = app.Value.AppName;
                         // path keeps only the location of the last saved file; the final toast
@@ -136,6 +142,7 @@ namespace XamarinAndroid.Data
 
                 asyncTasker.Execute();
             };
+            MainActivity.ResultWriteStorageCodeExecuted += saveQueued;
 
 
             Color backColor = ThemeHelper.IsDark ? Color.ParseColor("#303030") : Color.White;
@@ -202,7 +209,7 @@ namespace XamarinAndroid.Data
                     // Total is read once before the loop; it is the divisor for the progress
                     // percent.
                     int fix = PackageAppHelper.SelectedAppInfos.Count;
-                    foreach (KeyValuePair<string, InstalledAppInfo> app in PackageAppHelper.SelectedAppInfos)
+                    foreach (KeyValuePair<string, InstalledAppInfo> app in PackageAppHelper.SelectedAppInfos.ToList())
                     {
                         // exist stays false when the package file is missing; that app is skipped
                         // from sharing and leaves the title unchanged.
@@ -264,10 +271,9 @@ namespace XamarinAndroid.Data
                         }
                         else if (files.Count == 1)
                         {
-                            // With one file, the first selected entry is taken as its app; this
-                            // holds only while the selection order matches the order files were
-                            // added.
-                            var title = PackageAppHelper.SelectedAppInfos.FirstOrDefault().Value.AppName;
+                            // With one file, the first selected app whose package file exists is
+                            // taken as its app, as the loop above added them in selection order.
+                            var title = PackageAppHelper.SelectedAppInfos.Values.First(a => new Java.IO.File(a.FilePath).Exists()).AppName;
                             var f = files.FirstOrDefault();
                             if (RenameApks)
                             {
@@ -296,7 +302,8 @@ namespace XamarinAndroid.Data
 
             // Keeps the list, the backing list, the selection and the counters in sync after an
             // uninstall succeeds.
-            PackageAppHelper.UninstallAppSuccessded += (ll, cdd) =>
+            PackageAppHelper.UninstallAppSuccessded -= uninstalled;
+            PackageAppHelper.UninstallAppSuccessded += uninstalled = (ll, cdd) =>
             {
 
                 // The event sender is the uninstalled app info; a sender of another type gives
@@ -436,7 +443,7 @@ namespace XamarinAndroid.Data
                 runbuuble.Alpha = 0.4f;
             runbuuble.Click += (a, c) =>
             {
-                dialog?.Hide();
+                dialog?.Dismiss();
                 if (hasItems)
                 {
                     foreach (KeyValuePair<string, InstalledAppInfo> app in PackageAppHelper.SelectedAppInfos)
@@ -457,7 +464,7 @@ namespace XamarinAndroid.Data
                 exportText.Alpha = 0.4f;
             exportText.Click += async (a, c) =>
             {
-                dialog?.Hide();
+                dialog?.Dismiss();
                 string storeLink = "";
                 if (hasItems)
                 {
@@ -484,7 +491,7 @@ namespace XamarinAndroid.Data
                 exportClipboardText.Alpha = 0.4f;
             exportClipboardText.Click += async (a, c) =>
             {
-                dialog?.Hide();
+                dialog?.Dismiss();
                 string storeLink = "";
                 if (hasItems)
                 {
@@ -507,7 +514,7 @@ namespace XamarinAndroid.Data
                 saveapks.Alpha = 0.4f;
             saveapks.Click += async (a, c) =>
             {
-                dialog?.Hide();
+                dialog?.Dismiss();
 
                 await Task.Delay(50);
                 if (hasItems)
@@ -540,7 +547,7 @@ namespace XamarinAndroid.Data
                         asyncTasker = new AsyncTasker(() =>
                         {
 
-                            foreach (KeyValuePair<string, InstalledAppInfo> app in PackageAppHelper.SelectedAppInfos)
+                            foreach (KeyValuePair<string, InstalledAppInfo> app in PackageAppHelper.SelectedAppInfos.ToList())
                             {
                                 progressBar.ValueLeft = app.Value.AppName;
                                 path = PackageAppHelper.SaveAPKToSDCardAsync(context, app.Value);
@@ -585,7 +592,7 @@ namespace XamarinAndroid.Data
             selectall.SetTextColor(textColor);
             selectall.Click += (a, c) =>
             {
-                dialog?.Hide();
+                dialog?.Dismiss();
                 // Selects every app in the full list, including apps hidden by a search filter.
                 foreach (InstalledAppInfo item in CategoriesList)
                 {
@@ -614,7 +621,7 @@ namespace XamarinAndroid.Data
                 deselectall.Alpha = 0.4f;
             deselectall.Click += (a, c) =>
             {
-                dialog?.Hide();
+                dialog?.Dismiss();
                 foreach (InstalledAppInfo item in CategoriesList)
                 {
                     PackageAppHelper.SelectedAppInfos.Clear();
@@ -648,7 +655,7 @@ namespace XamarinAndroid.Data
             {
                 if (dialog != null)
                 {
-                    dialog.Hide();
+                    dialog.Dismiss();
                     dialog = null;
                 }
             };
@@ -739,11 +746,15 @@ namespace XamarinAndroid.Data
             }
             ImageButton option = holder.ItemView.FindViewById<ImageButton>(Resource.Id.menu);
             option.SetImageDrawable(ThemeHelper.IsDark ? dotIcon : dotIconDark);
-            // A new handler is attached each time the row is bound, so a recycled holder can carry
-            // more than one handler for this button.
+            // The handlers are attached on a holder's first bind only; they take the row's
+            // current item from Data, which every bind sets.
+            bool firstBind = holder.Data == null;
+            holder.Data = item;
+            if (!firstBind)
+                return;
             option.Click += (a, c) =>
             {
-                InstalledAppInfo game = item;
+                InstalledAppInfo game = holder.Data as InstalledAppInfo;
                 AppInfoActivity.AppInfo = game;
                 Intent intent = new Intent(MainActivity.Current, typeof(AppInfoActivity));
                 intent.SetFlags(ActivityFlags.ClearTop | ActivityFlags.SingleTop);
@@ -753,6 +764,7 @@ namespace XamarinAndroid.Data
             };
             holder.ContextMenuCreated += (a, c) =>
             {
+                var item = holder.Data as InstalledAppInfo;
                 // The menu header is the app name in quotes, underlined and bold.
                 SpannableString ss = new SpannableString("\"" + item.AppName + "\"");
                 ss.SetSpan(new UnderlineSpan(), 0, ss.Length(), 0);
@@ -782,11 +794,14 @@ namespace XamarinAndroid.Data
 
             };
             // This is the only place IsMenuClicked goes back to false; until the menu closes,
-            // later clicks return early.
-            MainActivity.Current.ContextMenuClosed +=  (a, c) =>
-            {
-                IsMenuClicked = false;
-            };
+            // later clicks return early. One handler per screen, however many rows are bound.
+            MainActivity.Current.ContextMenuClosed -= MainActivity_ContextMenuClosed;
+            MainActivity.Current.ContextMenuClosed += MainActivity_ContextMenuClosed;
+        }
+
+        static void MainActivity_ContextMenuClosed(object sender, EventArgs e)
+        {
+            IsMenuClicked = false;
         }
 
         /// <summary>

@@ -44,8 +44,8 @@ namespace XamarinAndroid.Helpers
             }
             if (isFav)
             {
-                // Trimming runs before the add, so a list can end up holding Max + 1 entries.
-                while (FavList.Count > Max)
+                // Trimming runs before the add and leaves room for it, so a list holds at most Max.
+                while (FavList.Count >= Max)
                 {
                     FavList.RemoveAt(0);
                 }
@@ -55,7 +55,7 @@ namespace XamarinAndroid.Helpers
             }
             else
             {
-                while (RecentList.Count > Max)
+                while (RecentList.Count >= Max)
                 {
                     RecentList.RemoveAt(0);
                 }

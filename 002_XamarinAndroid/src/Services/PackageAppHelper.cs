@@ -186,8 +186,8 @@ namespace XamarinAndroid.Services
 
 
         /// <summary>
-        /// Picks the largest binary unit whose value is above 1, rounded to two places: 1536 gives
-        /// "1.5 KB", while exactly 1024 gives "1024 B" because the test is strictly greater.
+        /// Picks the largest binary unit whose value is at least 1, rounded to two places: 1536
+        /// gives "1.5 KB", and exactly 1024 gives "1 KB".
         /// </summary>
         public static string CovertSize(long value)
         {
@@ -202,13 +202,13 @@ namespace XamarinAndroid.Services
                 double GB = Math.Round((double)value / 1073741824, digits);
                 double MB = Math.Round((double)value / 1048576, digits);
                 double KB = Math.Round((double)value / 1024, digits);
-                string formatedValue = TB > 1
+                string formatedValue = TB >= 1
                 ? string.Format("{0} TB", TB)
-                : GB > 1
+                : GB >= 1
                     ? string.Format("{0} GB", GB)
-                    : MB > 1
+                    : MB >= 1
                         ? string.Format("{0} MB", MB)
-                        : KB > 1
+                        : KB >= 1
                             ? string.Format("{0} KB", KB)
                             : string.Format("{0} B", Math.Round((double)value, digits))
                             ;
@@ -221,16 +221,19 @@ namespace XamarinAndroid.Services
             try
             {
                 // GetLaunchIntentForPackage returns null for packages without a launcher activity;
-                // the empty catch then swallows the resulting failure.
+                // the failure is then shown in a toast.
                 var intent = context.PackageManager.GetLaunchIntentForPackage(appInfo.PackageName);
                 context.StartActivity(intent);
             }
-            catch { }
+            catch (Exception ex)
+            {
+                Toast.MakeText(context, ex.Message, ToastLength.Long).Show();
+            }
 
         }
 
         /// <summary>
-        /// Builds URIs straight from raw file paths; ShareMultipleAPKs goes through the file
+        /// Builds file:// URIs straight from the files; ShareMultipleAPKs goes through the file
         /// provider helper instead.
         /// </summary>
         public static void ShareMultipleFiles(Context context, List<Java.IO.File> files)
@@ -245,7 +248,7 @@ namespace XamarinAndroid.Services
 
             foreach (var file in files)
             {
-                Android.Net.Uri uri = Android.Net.Uri.Parse(file.Path);
+                Android.Net.Uri uri = Android.Net.Uri.FromFile(file);
                 uris.Add(uri);
             }
             intent.PutParcelableArrayListExtra(Intent.ExtraStream, uris);
@@ -417,10 +420,10 @@ namespace XamarinAndroid.Services
 
         public static bool IsStoragePermissionGranted(Context context)
         {
-            // Runtime permission is checked on API 24 and up; when missing, a request is sent
+            // Runtime permission is checked on API 23 and up; when missing, a request is sent
             // through MainActivity.Current with request code 1 and false is returned right away,
             // before the user answers.
-            if ((int)Build.VERSION.SdkInt >= 24)
+            if ((int)Build.VERSION.SdkInt >= 23)
             {
                 if (context.CheckSelfPermission(Android.Manifest.Permission.WriteExternalStorage) == Permission.Granted)
                 {
@@ -466,8 +469,8 @@ namespace XamarinAndroid.Services
         /// <summary>
         /// Runs synchronously despite the name. A chosen folder (documentFile) takes priority;
         /// otherwise the copy goes to the second storage volume when TryToSaveSDCard is set, or to
-        /// primary external storage. Returns a display path, or null when the target exists and
-        /// FailedIfExist is set.
+        /// primary external storage. Returns a display path, or null when the copy fails or the
+        /// target exists and FailedIfExist is set.
         /// </summary>
         public static string SaveAPKToSDCardAsync(Context context, InstalledAppInfo appInfo)
         {
@@ -594,16 +597,24 @@ namespace XamarinAndroid.Services
                     Toast.MakeText(context, message, ToastLength.Long).Show();
 
                 }
+                catch (Java.Lang.RuntimeException)
+                {
+                    // Only the toast throws this, on a worker thread, after the copy is done.
+                }
                 catch (Exception ex)
                 {
-
+                    path = null;
                 }
 
 
             }
+            catch (Java.Lang.RuntimeException)
+            {
+                // Only the toast throws this, on a worker thread, after the copy is done.
+            }
             catch (Exception ex)
             {
-
+                path = null;
             }
 
             return path;

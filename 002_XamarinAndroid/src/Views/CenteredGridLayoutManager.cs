@@ -54,8 +54,8 @@ namespace XamarinAndroid.Views
         {
             get
             {
-                // Returns the base left padding rather than the computed centring value above.
-                return base.PaddingLeft;
+                // The same centring value as the left side, so the columns sit in the middle.
+                return PaddingLeft;
             }
         }
     }

@@ -74,6 +74,7 @@ namespace Java.Util
         public CultureInfo Culture { get; }
         Locale(CultureInfo culture) { Culture = culture; }
         public override string ToString() => Culture.Name.Replace('-', '_');
+        public string ToLanguageTag() => Culture.Name.Length > 0 ? Culture.Name : "und";
     }
 }
 

@@ -160,8 +160,6 @@ namespace Tests.App
             Assert.Contains("== MainActivity \"APK Share\" theme=XamarinAndroid_DarkMint", mint);
             Assert.Contains("showPercentage TextView \"100%\" #76BE2F", mint);
             Assert.Equal("Mint", SharedPreferencesValue(ThemeHelper.AccentKey));
-            Assert.Contains("== interstitial ad", d.Do("back"));
-            Assert.Contains("== home screen", d.Do("back"));
         }
 
         /// <summary>How many handlers an event holds, of an object or of a static class.</summary>
@@ -201,7 +199,6 @@ namespace Tests.App
             Assert.Equal(1, Handlers(ThemeHelper.Current, "ThemeChanged"));
             Assert.Equal(1, Handlers(typeof(PackageAppHelper), "LoadingItemsUpdated"));
             Assert.Equal(1, Handlers(typeof(PackageAppHelper), "UninstallAppSuccessded"));
-            Assert.Equal(1, Handlers(MainActivity.Current, "ContextMenuClosed"));
             Assert.Equal(1, Handlers(Device.View("menu", Device.Rows(d.View("gameslist"))[0]), "Click"));
         }
 

@@ -59,9 +59,6 @@ namespace XamarinAndroid
                         var androidIndex = rootSDCard.AbsolutePath.IndexOf("Android");
                         var androidFolderPath = rootSDCard.AbsolutePath.Substring(androidIndex);
                         var sdCardPath = rootSDCard.AbsolutePath.Replace(androidFolderPath, "");
-                        // This replace gives the "Android/data/..." tail; DisplayPath shows the card
-                        // root above it.
-                        var sdCardRootPath = rootSDCard.AbsolutePath.Replace(sdCardPath, "");
                         var usbDevice = $"SD Card: {sdCardPath}";
 
                         sdCard = new RootInfo();

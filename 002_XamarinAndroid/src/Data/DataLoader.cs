@@ -279,11 +279,10 @@ namespace XamarinAndroid.Data
                             {
                                 // f is already the stamped copy made above; copying it again within the
                                 // same second would write it onto itself and empty it.
-                                var f2 = f;
                                 await Share.RequestAsync(new ShareFileRequest
                                 {
                                     Title = title,
-                                    File = new ShareFile(f2.Path)
+                                    File = new ShareFile(f.Path)
                                 });
                             }
                             else

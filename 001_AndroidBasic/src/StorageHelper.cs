@@ -12,9 +12,7 @@ namespace Android.Basic
     {
         public static string SerializeObjectToString(object ModelValue)
         {
-            var sr = string.Empty;
-            sr = JsonConvert.SerializeObject(ModelValue);
-            return sr;
+            return JsonConvert.SerializeObject(ModelValue);
         }
 
         public static T DeserializeStringToObject<T>(string value)
@@ -101,7 +99,7 @@ namespace Android.Basic
         /// <summary>
         /// Units are binary (1 KB = 1024 bytes). Zero is handled first so it prints as "0 B".
         /// </summary>
-        public static string CovertSize(long value)
+        public static string ConvertSize(long value)
         {
             if (value==0)
             {

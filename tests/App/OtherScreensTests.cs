@@ -98,7 +98,7 @@ namespace Tests.App
             Assert.Contains("- TextView \"Internal Storage\"", info);
             Assert.DoesNotContain("\"SD Card\"", info);
             var total = new DriveInfo(d.Storage()).TotalSize;
-            Assert.Contains("/" + PackageAppHelper.CovertSize(total) + "\"", info);
+            Assert.Contains("/" + PackageAppHelper.ConvertSize(total) + "\"", info);
         }
 
         [Fact]

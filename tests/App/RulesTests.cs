@@ -25,9 +25,9 @@ namespace Tests.App
         [Fact]
         public void PackageSizesUseBinaryUnits()
         {
-            Assert.Equal("0 B", PackageAppHelper.CovertSize(0));
-            Assert.Equal("1 KB", PackageAppHelper.CovertSize(1024));
-            Assert.Equal("2.5 MB", PackageAppHelper.CovertSize(2621440));
+            Assert.Equal("0 B", PackageAppHelper.ConvertSize(0));
+            Assert.Equal("1 KB", PackageAppHelper.ConvertSize(1024));
+            Assert.Equal("2.5 MB", PackageAppHelper.ConvertSize(2621440));
         }
 
         [Fact]

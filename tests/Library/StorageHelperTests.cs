@@ -15,9 +15,9 @@ namespace Tests.Library
         [InlineData(1536L, "1.5 KB")]
         [InlineData(3221225472L, "3 GB")]
         [InlineData(1649267441664L, "1.5 TB")]
-        public void CovertSizePicksTheLargestUnitOfAtLeastOne(long bytes, string text)
+        public void ConvertSizePicksTheLargestUnitOfAtLeastOne(long bytes, string text)
         {
-            Assert.Equal(text, StorageHelper.CovertSize(bytes));
+            Assert.Equal(text, StorageHelper.ConvertSize(bytes));
         }
 
         [Fact]

@@ -112,11 +112,11 @@ namespace Android.Basic.Core
         /// Call only after ContextMenuCreated, since MenuInfo is set there; a context that isn't an
         /// Activity leaves menuInflater null.
         /// </summary>
-        public void InflateMenu(int resourcemenu, Android.Text.SpannableString titleColor = null, object dta=null)
+        public void InflateMenu(int resourcemenu, Android.Text.SpannableString titleColor = null, object data=null)
         {
-            if (dta != null)
+            if (data != null)
             {
-                Data = dta;
+                Data = data;
             }
             if (TemplateView.Context is AppCompatActivity appCompatActivity)
             {

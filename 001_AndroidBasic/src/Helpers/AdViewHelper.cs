@@ -10,20 +10,19 @@ namespace Android.Basic.Helpers
 {
     public class AdViewHelper
     {
-        public static void AddAdmobBanner(AppCompatActivity context, int parentRelatitveLayoutId
+        public static void AddAdmobBanner(AppCompatActivity context, int parentRelativeLayoutId
             , int contentLinearLayoutId, string appId, string addUnitId)
         {
-            RelativeLayout linearLayout = context.FindViewById<RelativeLayout>(parentRelatitveLayoutId);
+            RelativeLayout parentLayout = context.FindViewById<RelativeLayout>(parentRelativeLayoutId);
             LinearLayout contentLayout = context.FindViewById<LinearLayout>(contentLinearLayoutId);
-            string appIdAdMob = appId;
-            MobileAds.Initialize(context, appIdAdMob);
+            MobileAds.Initialize(context, appId);
             var adView = new AdView(context);
             adView.AdSize = AdSize.SmartBanner;
             adView.AdUnitId = addUnitId;
-            // Despite the name, this is a pixel height. It becomes the content's bottom margin so
-            // the banner does not cover content.
-            int marginDp = AdSize.SmartBanner.GetHeightInPixels(context);
-            linearLayout.AddView(adView);
+            // The banner's height in pixels becomes the content's bottom margin, so the banner does
+            // not cover content.
+            int heightPixels = AdSize.SmartBanner.GetHeightInPixels(context);
+            parentLayout.AddView(adView);
             var adparams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent,
                 ViewGroup.LayoutParams.WrapContent);
 
@@ -37,7 +36,7 @@ namespace Android.Basic.Helpers
             var linearParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent,
                 ViewGroup.LayoutParams.WrapContent)
             {
-                BottomMargin = marginDp
+                BottomMargin = heightPixels
             };
 
             contentLayout.LayoutParameters = linearParams;
@@ -60,14 +59,13 @@ namespace Android.Basic.Helpers
         /// </summary>
         public static event EventHandler AdmobAdLoaded;
 
-        public static void AddAdmobBannerWithSearch(AppCompatActivity context, int parentRelatitveLayoutId
+        public static void AddAdmobBannerWithSearch(AppCompatActivity context, int parentRelativeLayoutId
             , int contentLinearLayoutId, string appId, string addUnitId)
         {
-            var parent = context.FindViewById<RelativeLayout>(parentRelatitveLayoutId);
+            var parent = context.FindViewById<RelativeLayout>(parentRelativeLayoutId);
             var content = context.FindViewById<LinearLayout>(contentLinearLayoutId);
 
-            string appIdAdMob = appId;
-            MobileAds.Initialize(context, appIdAdMob);
+            MobileAds.Initialize(context, appId);
 
             var adView = new AdView(context);
             adView.AdSize = AdSize.SmartBanner;

@@ -59,7 +59,7 @@ namespace Android.Basic.Helpers
             if (TemporaryLocation == FileProviderLocation.Internal)
                 return global::Android.App.Application.Context.CacheDir;
 
-            var preferit = TemporaryLocation == FileProviderLocation.External;
+            var preferExternal = TemporaryLocation == FileProviderLocation.External;
 
             // Below KitKat, writing to the external cache needs the WRITE_EXTERNAL_STORAGE
             // permission declared; without it an explicit External choice throws, otherwise the
@@ -68,7 +68,7 @@ namespace Android.Basic.Helpers
             if (SDKisInadequate) // https://developer.android.com/guide/topics/data/data-storage#ObbExternal
             {
                 SDKisInadequate = !IsDeclaredInManifest("android.permission.WRITE_EXTERNAL_STORAGE");
-                if (SDKisInadequate & preferit)
+                if (SDKisInadequate & preferExternal)
                     throw new Xamarin.Essentials.PermissionException($"Cannot access external storage, the explicitly chosen {nameof(FileProviderLocation)}.");
             }
             // Lollipop added the per-path GetExternalStorageState; older releases only have
@@ -82,7 +82,7 @@ namespace Android.Basic.Helpers
 
             // An explicit External choice throws rather than falling back silently; any other
             // location falls back to the internal cache.
-            if (preferit && !mounted)
+            if (preferExternal && !mounted)
                 throw new InvalidOperationException("Unable to access the external storage, the media is not mounted.");
 
             if (SDKisInadequate | !mounted)
@@ -179,8 +179,8 @@ namespace Android.Basic.Helpers
             // GetUriForFile throws.
             if (HasApiLevelN) // https://developer.android.com/training/secure-file-sharing/setup-sharing#GetTypeOfShare
             {
-                var uniqueBackupAppConfigKey = global::Android.App.Application.Context.PackageName + ".fileProvider";
-                var fileUri = AndroidX.Core.Content.FileProvider.GetUriForFile(global::Android.App.Application.Context, uniqueBackupAppConfigKey, finalFiletoShare);
+                var authority = global::Android.App.Application.Context.PackageName + ".fileProvider";
+                var fileUri = AndroidX.Core.Content.FileProvider.GetUriForFile(global::Android.App.Application.Context, authority, finalFiletoShare);
 
                 return fileUri;
             }

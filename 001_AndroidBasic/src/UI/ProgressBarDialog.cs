@@ -115,8 +115,6 @@ namespace Android.Basic.UI
             // below would throw.
             if (dialog.Window != null)
             {
-                var wm = context.GetSystemService(Context.WindowService)
-                    .JavaCast<IWindowManager>();
                 WindowManagerLayoutParams layprm = new WindowManagerLayoutParams
                     (
                         ViewGroup.LayoutParams.MatchParent,

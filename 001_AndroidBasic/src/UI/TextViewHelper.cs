@@ -18,9 +18,6 @@ namespace Android.Basic.UI
             if (string.IsNullOrEmpty(textView.Text))
                 return;
 
-            var context = textView.Context;
-
-            int length = textView.Text.Length;
             // Only the first match is coloured. For example, "b" in "abcb" colours index 1 to 2.
             int indexOf = textView.Text.IndexOf(colorize);
             int indexOfEnd = (indexOf + colorize.Length);
@@ -49,21 +46,21 @@ namespace Android.Basic.UI
             string fullText = textView.Text;
             SpannableStringBuilder builder = new SpannableStringBuilder();
 
-            int startFromHere2 = fullText.IndexOf(textToBold);
-            int endingHere2 = startFromHere2 + textToBold.Length;
+            int start = fullText.IndexOf(textToBold);
+            int end = start + textToBold.Length;
 
             // No match leaves the text unchanged.
-            if (startFromHere2 == -1)
+            if (start == -1)
                 return;
 
             builder.Append(fullText);
-            builder.SetSpan(new StyleSpan(Android.Graphics.TypefaceStyle.Bold), startFromHere2,
-                endingHere2, 0);
+            builder.SetSpan(new StyleSpan(Android.Graphics.TypefaceStyle.Bold), start,
+                end, 0);
 
             // The optional colour covers the same range as the bold style.
             if (textColor != null)
-                builder.SetSpan(new ForegroundColorSpan(textColor.Value), startFromHere2,
-                    endingHere2, SpanTypes.Composing);
+                builder.SetSpan(new ForegroundColorSpan(textColor.Value), start,
+                    end, SpanTypes.Composing);
             textView.TextFormatted = builder;
         }
 

@@ -124,7 +124,7 @@ namespace XamarinAndroid.Activities
             tvApkSize.Text = GetString(Resource.String.size) + ":";
             var tvApkInfoSize = FindViewById<TextView>(Resource.Id.tvApkInfoSize);
             tvApkInfoSize.SetTextColor(textColor);
-            tvApkInfoSize.Text = StorageHelper.CovertSize(file.Length());
+            tvApkInfoSize.Text = StorageHelper.ConvertSize(file.Length());
 
             #endregion
             // Permissions are queried from the installed package by name; an uninstalled package

@@ -193,8 +193,8 @@ namespace XamarinAndroid.Activities
             var mi = new ActivityManager.MemoryInfo();
             var activityManager = (ActivityManager)GetSystemService(ActivityService);
             activityManager.GetMemoryInfo(mi);
-            var availableMegs = StorageHelper.CovertSize(mi.AvailMem);
-            var totalMegs = StorageHelper.CovertSize(mi.TotalMem);
+            var availableMegs = StorageHelper.ConvertSize(mi.AvailMem);
+            var totalMegs = StorageHelper.ConvertSize(mi.TotalMem);
             // The bar shows the available share of RAM, not the used share.
             var percent = PercentageHelper.Percent(mi.AvailMem, mi.TotalMem);
             progress.ValueLeft = percent + "%";
@@ -233,7 +233,7 @@ namespace XamarinAndroid.Activities
                 var percentProcess = PercentageHelper.Percent(deviceStorage.BusyMemory(), deviceStorage.TotalMemory());
                 progressProcess.ValueLeft = percentProcess + "%";
                 progressProcess.SetProgress((int)percentProcess);
-                progressProcess.ValueRight = StorageHelper.CovertSize(deviceStorage.BusyMemory())+ "/" + StorageHelper.CovertSize(deviceStorage.TotalMemory());
+                progressProcess.ValueRight = StorageHelper.ConvertSize(deviceStorage.BusyMemory())+ "/" + StorageHelper.ConvertSize(deviceStorage.TotalMemory());
             }
         }
         /// <summary>
@@ -272,7 +272,7 @@ namespace XamarinAndroid.Activities
                         var percentProcess1 = PercentageHelper.Percent(deviceStorage1.BusyMemory(), deviceStorage1.TotalMemory());
                         progressauxiliarProcess.ValueLeft = percentProcess1 + "%";
                         progressauxiliarProcess.SetProgress((int)percentProcess1);
-                        progressauxiliarProcess.ValueRight = StorageHelper.CovertSize(deviceStorage1.BusyMemory()) + "/" + StorageHelper.CovertSize(deviceStorage1.TotalMemory());
+                        progressauxiliarProcess.ValueRight = StorageHelper.ConvertSize(deviceStorage1.BusyMemory()) + "/" + StorageHelper.ConvertSize(deviceStorage1.TotalMemory());
                     }
                 }
             }

@@ -691,7 +691,7 @@ namespace XamarinAndroid.Data
                     selected = selected + item.Value.SizeBytes;
                 }
             }
-            totalSize.Text = PackageAppHelper.CovertSize(selected) + "/" + PackageAppHelper.CovertSize(total);
+            totalSize.Text = PackageAppHelper.ConvertSize(selected) + "/" + PackageAppHelper.ConvertSize(total);
 
 
             TextView selectCounts = context.FindViewById<TextView>(Resource.Id.selectcounts);

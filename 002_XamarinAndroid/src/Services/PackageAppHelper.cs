@@ -98,7 +98,7 @@ namespace XamarinAndroid.Services
                 status.AppCounter = installedAppInfos.Count.ToString();
                 // The size text is always prefixed "0 B/" so it matches the format sent during
                 // loading.
-                status.CurrentSize = "0 B/" + CovertSize(currentSize);
+                status.CurrentSize = "0 B/" + ConvertSize(currentSize);
                 status.Percentage = 100;
                 status.PercentageText = status.Percentage.ToString() + "%";
                 LoadingItemsUpdated?.Invoke(null, status);
@@ -152,7 +152,7 @@ namespace XamarinAndroid.Services
                     app.FilePath = sourceDir;
                     var file = new Java.IO.File(sourceDir);
                     var fileLength = file.Length();
-                    app.Size = CovertSize(fileLength);
+                    app.Size = ConvertSize(fileLength);
                     app.SizeBytes = fileLength;
                     currentSize += fileLength;
                     // Install time comes from the package record, while LastModified below is the
@@ -170,7 +170,7 @@ namespace XamarinAndroid.Services
                     StatusInfo status = new StatusInfo();
                     status.CountText = StatusText;
                     status.AppCounter = appCounter.ToString();
-                    status.CurrentSize = "0 B/" + CovertSize(currentSize);
+                    status.CurrentSize = "0 B/" + ConvertSize(currentSize);
                     // totalCount is at least 1 here because the loop only runs when the list has
                     // entries.
                     status.Percentage = PercentageHelper.Percent(appCounter, totalCount);
@@ -189,7 +189,7 @@ namespace XamarinAndroid.Services
         /// Picks the largest binary unit whose value is at least 1, rounded to two places: 1536
         /// gives "1.5 KB", and exactly 1024 gives "1 KB".
         /// </summary>
-        public static string CovertSize(long value)
+        public static string ConvertSize(long value)
         {
             if (value == 0)
             {

@@ -33,7 +33,7 @@ namespace XamarinAndroid.Activities
     public class AppInfoActivity : AppCompatActivity
     {
         static int backgroundId;
-        static int accentKey;
+        static int themeStyleId;
         Color textColor,
         accent;
         public static bool IsFront = false;
@@ -49,12 +49,12 @@ namespace XamarinAndroid.Activities
             // Static reference to the live instance; it is overwritten on each creation and not
             // cleared when the screen closes.
             Current = this;
-            accentKey = ThemeHelper.GetApplicationColorStyle();
+            themeStyleId = ThemeHelper.GetApplicationColorStyle();
             backgroundId = ThemeHelper.GetMainActivityThemeDrawable();
             // Window background and theme are applied before base.OnCreate so the first frame
             // already uses the chosen style.
             Window.SetBackgroundDrawableResource(backgroundId);
-            SetTheme(accentKey);
+            SetTheme(themeStyleId);
             base.OnCreate(savedInstanceState);
             SetContentView(Resource.Layout.activityAppInfo);
             textColor = ThemeHelper.GetThemeTextColor();
@@ -94,13 +94,13 @@ namespace XamarinAndroid.Activities
             // Day-level format, for example "Mar-05-2021"; changes within the same day produce
             // identical text.
             var dateFormat = new SimpleDateFormat("MMM-dd-yyyy");
-            var updateDate1 = dateFormat.Format(new Date(updateDateLong));
+            var installedDate = dateFormat.Format(new Date(updateDateLong));
             TextView tvInstallDateTitle = FindViewById<TextView>(Resource.Id.tvInstalledDateTitle);
             tvInstallDateTitle.SetTextColor(ThemeHelper.AccentColor);
             tvInstallDateTitle.Text = GetString(Resource.String.installed) + ":";
             TextView tvInstalledDate = FindViewById<TextView>(Resource.Id.tvInstalledDate);
             tvInstalledDate.SetTextColor(textColor);
-            tvInstalledDate.Text = updateDate1;
+            tvInstalledDate.Text = installedDate;
             var tvLastModifiedTitle = FindViewById<TextView>(Resource.Id.tvLastModifiedDateTitle);
             tvLastModifiedTitle.SetTextColor(ThemeHelper.AccentColor);
             tvLastModifiedTitle.Text = GetString(Resource.String.last_modified) + ":";
@@ -129,12 +129,12 @@ namespace XamarinAndroid.Activities
             #endregion
             // Permissions are queried from the installed package by name; an uninstalled package
             // makes this call throw.
-            var requestPermission = PackageAppHelper.packageManager.GetPackageInfo(AppInfo.PackageName, PackageInfoFlags.Permissions);
-            if (requestPermission.RequestedPermissions != null)
+            var packageInfo = PackageAppHelper.packageManager.GetPackageInfo(AppInfo.PackageName, PackageInfoFlags.Permissions);
+            if (packageInfo.RequestedPermissions != null)
             {
                 // Permissions are replaced only when the system returns a list; otherwise any
                 // earlier value on AppInfo is kept.
-                AppInfo.Permissions = requestPermission.RequestedPermissions.ToArray();
+                AppInfo.Permissions = packageInfo.RequestedPermissions.ToArray();
             }
             if (AppInfo.Permissions != null)
             {
@@ -148,7 +148,7 @@ namespace XamarinAndroid.Activities
                     var permission = per.Split('.').LastOrDefault() + "\n";
                     perminssionList.Add(permission);
                     tvPermission = new TextView(this);
-                    tvPermission.LayoutParameters = new ViewGroup.LayoutParams(-1, -2);
+                    tvPermission.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
                     tvPermission.SetTextColor(textColor);
                     tvPermission.Text = permission;
                     llytPermission.AddView(tvPermission);
@@ -165,7 +165,7 @@ namespace XamarinAndroid.Activities
             foreach (var menu in menus)
             {
                 var tvMenu = new TextView(this);
-                var lp = new LinearLayout.LayoutParams(-1, -2);
+                var lp = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
                 // The same 30 value is used as top and bottom margin for every menu entry.
                 var margin = UIHelper.PixelsToDp(this, 30);
                 lp.BottomMargin = margin;
@@ -247,10 +247,9 @@ namespace XamarinAndroid.Activities
             MenuInflater.Inflate(Resource.Menu.ApkToolBarMenu, menu);
             // MenuBuilder is the AppCompat menu implementation; hiding optional icons applies only
             // when the menu is of that type.
-            if (menu is MenuBuilder)
+            if (menu is MenuBuilder menuBuilder)
             {
-                MenuBuilder m = (MenuBuilder)menu;
-                m.SetOptionalIconsVisible(false);
+                menuBuilder.SetOptionalIconsVisible(false);
             }
             return true;
         }

@@ -28,7 +28,7 @@ namespace XamarinAndroid.Activities
     public class DetailActivity : AppCompatActivity
     {
         static int backgroundId;
-        static int accentKey;
+        static int themeStyleId;
         Color textColor, accent;
         /// <summary>
         /// Must be assigned before this activity starts; LoadData uses it without a null check.
@@ -44,10 +44,10 @@ namespace XamarinAndroid.Activities
                 Finish();
                 return;
             }
-            accentKey = ThemeHelper.GetApplicationColorStyle();
+            themeStyleId = ThemeHelper.GetApplicationColorStyle();
             backgroundId = ThemeHelper.GetMainActivityThemeDrawable();
             Window.SetBackgroundDrawableResource(backgroundId);
-            SetTheme(accentKey);
+            SetTheme(themeStyleId);
             SetContentView(Resource.Layout.activityAppDetail);
             textColor = ThemeHelper.GetThemeTextColor();
             accent = ThemeHelper.GetAccentColor();
@@ -61,10 +61,10 @@ namespace XamarinAndroid.Activities
             #region packageInfo
             // Throws if the package is no longer installed; when no permissions are returned, the
             // existing Permissions value is kept.
-            var requestPermission = PackageAppHelper.packageManager.GetPackageInfo(installedAppInfo.PackageName, PackageInfoFlags.Permissions);
-            if (requestPermission.RequestedPermissions != null)
+            var packageInfo = PackageAppHelper.packageManager.GetPackageInfo(installedAppInfo.PackageName, PackageInfoFlags.Permissions);
+            if (packageInfo.RequestedPermissions != null)
             {
-                installedAppInfo.Permissions = requestPermission.RequestedPermissions.ToArray();
+                installedAppInfo.Permissions = packageInfo.RequestedPermissions.ToArray();
             }
             #endregion
 

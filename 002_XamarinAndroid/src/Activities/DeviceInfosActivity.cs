@@ -3,6 +3,7 @@ using Android.Graphics;
 using Android.Widget;
 using Android.OS;
 using Android.Util;
+using Android.Views;
 using AndroidX.AppCompat.App;
 using XamarinAndroid.Styles;
 using System;
@@ -24,7 +25,7 @@ namespace XamarinAndroid.Activities
         /// <summary>
         /// Static, so these hold the values of the most recently created instance.
         /// </summary>
-        static int backgroundId, accentKey;
+        static int backgroundId, themeStyleId;
         Color textColor, accent;
         LinearLayout.LayoutParams paramss;
         LinearLayout.LayoutParams progressBarParam;
@@ -32,16 +33,16 @@ namespace XamarinAndroid.Activities
         EventHandler<bool> uninstalled;
         protected override void OnCreate(Bundle savedInstanceState)
         {
-            // -1 and -2 are MatchParent and WrapContent: full width, height fitted to content.
-            progressBarParam = new LinearLayout.LayoutParams(-1, -2);
+            // Full width, height fitted to content.
+            progressBarParam = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
             progressBarParam.SetMargins(0, 20, 0, 20);
 
             // Theme and window background are set before base.OnCreate so the first layout
             // inflation uses them.
-            accentKey = ThemeHelper.GetApplicationColorStyle();
+            themeStyleId = ThemeHelper.GetApplicationColorStyle();
             backgroundId = ThemeHelper.GetMainActivityThemeDrawable();
             Window.SetBackgroundDrawableResource(backgroundId);
-            SetTheme(accentKey);
+            SetTheme(themeStyleId);
 
             base.OnCreate(savedInstanceState);
             // Create your application here
@@ -50,7 +51,7 @@ namespace XamarinAndroid.Activities
             accent = ThemeHelper.GetAccentColor();
             SupportActionBar.SetDisplayHomeAsUpEnabled(true);
 
-            paramss = new LinearLayout.LayoutParams(-1, -2);
+            paramss = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
             paramss.BottomMargin = 20;
 
             // Recreating on theme change rebuilds every row, so the Load methods need no refresh
@@ -61,10 +62,9 @@ namespace XamarinAndroid.Activities
             LoadRam();
             LoadInternalStorage();
             LoadExternalStorage();
-            var AdsEnabled = MainActivity.IsAdsEnabled;
 
             // Leaves this screen whenever an uninstall succeeds, until the screen is destroyed.
-            PackageAppHelper.UninstallAppSuccessded += uninstalled = (s, s1) =>
+            PackageAppHelper.UninstallAppSuccessded += uninstalled = (sender, succeeded) =>
             {
                 OnBackPressed();
             };
@@ -77,7 +77,7 @@ namespace XamarinAndroid.Activities
         void LoadInfo()
         {
             LinearLayout layout = FindViewById<LinearLayout>(Resource.Id.DeviceLinear1);
-            LinearLayout.LayoutParams textparams = new LinearLayout.LayoutParams(-1, -2);
+            LinearLayout.LayoutParams textparams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
             textparams.TopMargin = 20;
             textparams.BottomMargin = 20;
             textparams.LeftMargin = 0;
@@ -98,24 +98,24 @@ namespace XamarinAndroid.Activities
             {
                 dict.Add(GetString(Resource.String.device), name);
             }
-            var brand = Build.Model;
-            if (!string.IsNullOrEmpty(brand))
+            var model = Build.Model;
+            if (!string.IsNullOrEmpty(model))
             {
-                dict.Add(GetString(Resource.String.model), brand);
+                dict.Add(GetString(Resource.String.model), model);
             }
 
-            var aa = new DisplayMetrics();
-            WindowManager.DefaultDisplay.GetMetrics(aa);
-            var height = aa.HeightPixels;
-            var width = aa.WidthPixels;
-            var dp = aa.Density;
+            var metrics = new DisplayMetrics();
+            WindowManager.DefaultDisplay.GetMetrics(metrics);
+            var height = metrics.HeightPixels;
+            var width = metrics.WidthPixels;
+            var density = metrics.Density;
             // Dividing pixels by density gives dp, e.g. 1080 px at density 2.75 is about 392 dp
             // wide.
-            var widthDbn = width / dp;
-            var heightDbn = height / dp;
+            var widthDp = width / density;
+            var heightDp = height / density;
             dict.Add(GetString(Resource.String.resolution), width + " x " + height);
             // This row lists height before width, unlike the pixel row above.
-            dict.Add(GetString(Resource.String.densities), (int)heightDbn + " x " + (int)widthDbn);
+            dict.Add(GetString(Resource.String.densities), (int)heightDp + " x " + (int)widthDp);
 
             var product = Build.Device;
             if (!string.IsNullOrEmpty(product))
@@ -135,15 +135,15 @@ namespace XamarinAndroid.Activities
 
             foreach (var item in dict)
             {
-                var aut = new TextView(this);
-                aut.SetTextSize(Android.Util.ComplexUnitType.Sp, 18);
-                aut.SetTextColor(textColor);
-                aut.Text = item.Key + "  " + item.Value;
-                aut.LayoutParameters = textparams;
+                var row = new TextView(this);
+                row.SetTextSize(Android.Util.ComplexUnitType.Sp, 18);
+                row.SetTextColor(textColor);
+                row.Text = item.Key + "  " + item.Value;
+                row.LayoutParameters = textparams;
                 // Key is bolded and colored so label and value stay distinct in one TextView.
-                TextViewHelper.SetTextBold(aut, item.Key);
-                TextViewHelper.SetSpannableColor(aut, item.Key, ThemeHelper.AccentColor);
-                layout.AddView(aut);
+                TextViewHelper.SetTextBold(row, item.Key);
+                TextViewHelper.SetSpannableColor(row, item.Key, ThemeHelper.AccentColor);
+                layout.AddView(row);
             }
         }
 
@@ -153,17 +153,17 @@ namespace XamarinAndroid.Activities
         /// </summary>
         string GetBluetoothName()
         {
-            string dd = null;
+            string name = null;
             try
             {
-                BluetoothAdapter myDevice = BluetoothAdapter.DefaultAdapter;
-                dd = myDevice.Name;
+                BluetoothAdapter adapter = BluetoothAdapter.DefaultAdapter;
+                name = adapter.Name;
             }
             catch
             {
-                dd = null;
+                name = null;
             }
-            return dd;
+            return name;
         }
         public string readKernelVersion()
         {
@@ -190,13 +190,13 @@ namespace XamarinAndroid.Activities
             progress.LayoutParameters = paramss;
             layout.AddView(progress.GetMyView());
 
-            var mi = new ActivityManager.MemoryInfo();
+            var memoryInfo = new ActivityManager.MemoryInfo();
             var activityManager = (ActivityManager)GetSystemService(ActivityService);
-            activityManager.GetMemoryInfo(mi);
-            var availableMegs = StorageHelper.ConvertSize(mi.AvailMem);
-            var totalMegs = StorageHelper.ConvertSize(mi.TotalMem);
+            activityManager.GetMemoryInfo(memoryInfo);
+            var availableMegs = StorageHelper.ConvertSize(memoryInfo.AvailMem);
+            var totalMegs = StorageHelper.ConvertSize(memoryInfo.TotalMem);
             // The bar shows the available share of RAM, not the used share.
-            var percent = PercentageHelper.Percent(mi.AvailMem, mi.TotalMem);
+            var percent = PercentageHelper.Percent(memoryInfo.AvailMem, memoryInfo.TotalMem);
             progress.ValueLeft = percent + "%";
             progress.SetProgress((int)percent);
             progress.ValueRight = availableMegs + "/" + totalMegs;
@@ -268,16 +268,14 @@ namespace XamarinAndroid.Activities
                         progressauxiliarProcess.LayoutParameters = paramss;
                         layout.AddView(progressauxiliarProcess.GetMyView());
                         progressauxiliarProcess.Title = GetString(Resource.String.sdcard);
-                        var deviceStorage1 = new DeviceStorage(path);
-                        var percentProcess1 = PercentageHelper.Percent(deviceStorage1.BusyMemory(), deviceStorage1.TotalMemory());
-                        progressauxiliarProcess.ValueLeft = percentProcess1 + "%";
-                        progressauxiliarProcess.SetProgress((int)percentProcess1);
-                        progressauxiliarProcess.ValueRight = StorageHelper.ConvertSize(deviceStorage1.BusyMemory()) + "/" + StorageHelper.ConvertSize(deviceStorage1.TotalMemory());
+                        var deviceStorage = new DeviceStorage(path);
+                        var percentProcess = PercentageHelper.Percent(deviceStorage.BusyMemory(), deviceStorage.TotalMemory());
+                        progressauxiliarProcess.ValueLeft = percentProcess + "%";
+                        progressauxiliarProcess.SetProgress((int)percentProcess);
+                        progressauxiliarProcess.ValueRight = StorageHelper.ConvertSize(deviceStorage.BusyMemory()) + "/" + StorageHelper.ConvertSize(deviceStorage.TotalMemory());
                     }
                 }
             }
-            LinearLayout.LayoutParams usesparams = new LinearLayout.LayoutParams(-2, -1);
-            usesparams.TopMargin = 50;
         }
         void Current_ThemeChanged(object sender, object e)
         {

@@ -26,7 +26,7 @@ namespace XamarinAndroid.Activities
     public class SettingsActivity : AppCompatActivity, IRewardedVideoAdListener
     {
         TextView usesdsummary;
-        static int backgroundId, accentKey;
+        static int backgroundId, themeStyleId;
         Color textColor, accent;
         /// <summary>
         /// Preference key storing the SD card choice; it also seeds
@@ -38,10 +38,10 @@ namespace XamarinAndroid.Activities
         string sdCardPath;
         protected override void OnCreate(Bundle savedInstanceState)
         {
-            accentKey = ThemeHelper.GetApplicationColorStyle();
+            themeStyleId = ThemeHelper.GetApplicationColorStyle();
             backgroundId = ThemeHelper.GetMainActivityThemeDrawable();
             Window.SetBackgroundDrawableResource(backgroundId);
-            SetTheme(accentKey);
+            SetTheme(themeStyleId);
 
             base.OnCreate(savedInstanceState);
 
@@ -111,7 +111,7 @@ namespace XamarinAndroid.Activities
         {
             var UseSDCard = false;
             var path = GetString(Resource.String.internalStorage) + ": ";
-            var folder = Java.IO.File.Separator + "APK-Share";
+            var folder = Java.IO.File.Separator + PackageAppHelper.BackupFolderName;
             var externals = GetExternalFilesDirs(null);
             if (externals != null && externals.Count() > 1)
             {
@@ -122,11 +122,11 @@ namespace XamarinAndroid.Activities
                     {
                         // Keeps the path from "Android" onward: the part before it is cut away, so
                         // the label shows the app folder relative to the card root.
-                        var first = sdCard.AbsolutePath.IndexOf("Android");
-                        var secend = sdCard.AbsolutePath.Substring(first);
-                        var third = sdCard.AbsolutePath.Replace(secend, "");
-                        var fourth = sdCard.AbsolutePath.Replace(third, "");
-                        path = GetString(Resource.String.sdcard) + ": " + fourth + folder;
+                        var androidIndex = sdCard.AbsolutePath.IndexOf("Android");
+                        var androidFolderPath = sdCard.AbsolutePath.Substring(androidIndex);
+                        var volumeRoot = sdCard.AbsolutePath.Replace(androidFolderPath, "");
+                        var relativePath = sdCard.AbsolutePath.Replace(volumeRoot, "");
+                        path = GetString(Resource.String.sdcard) + ": " + relativePath + folder;
                         UseSDCard = true;
                         IsSdcardAvailable = true;
                         sdCardPath = sdCard.AbsolutePath;
@@ -146,11 +146,11 @@ namespace XamarinAndroid.Activities
                     // Internal storage chosen, but SD card availability is still recorded.
                     sdCard = Android.OS.Environment.ExternalStorageDirectory;
                     path += folder;
-                    var ff = externals[1];
-                    if (ff != null)
+                    var second = externals[1];
+                    if (second != null)
                     {
                         IsSdcardAvailable = true;
-                        sdCardPath = ff.AbsolutePath;
+                        sdCardPath = second.AbsolutePath;
                     }
                 }
             }

@@ -114,7 +114,7 @@ namespace XamarinAndroid
             MobileAds.Initialize(ApplicationContext, id);
             Xamarin.Essentials.Platform.Init(this, savedInstanceState);
 
-            PackageAppHelper.TryToSaveSDCard = Xamarin.Essentials.Preferences.Get("UseSdCardKey", PackageAppHelper.TryToSaveSDCard);
+            PackageAppHelper.TryToSaveSDCard = Xamarin.Essentials.Preferences.Get(SettingsActivity.UseSdCardKey, PackageAppHelper.TryToSaveSDCard);
             IsAppActive = Xamarin.Essentials.Preferences.Get(HasPurchaceKey, false);
 
             //Init UI
@@ -139,8 +139,8 @@ namespace XamarinAndroid
 
             ShareSendBttn = FindViewById<Button>(Resource.Id.allselect);
 
-            var RefrechBttn = FindViewById<ImageButton>(Resource.Id.menu_refrech);
-            RefrechBttn.Click += (a, c) =>
+            var refreshButton = FindViewById<ImageButton>(Resource.Id.menu_refrech);
+            refreshButton.Click += (sender, e) =>
             {
                 DataLoader.Refresh = true;
                 Recreate();
@@ -217,11 +217,11 @@ namespace XamarinAndroid
             {
                 PackageAppHelper.documentFile = documentFileSaved;
             }
-            RootDirectory.ActivityResult += (ff, hh) =>
+            RootDirectory.ActivityResult += (sender, directory) =>
             {
-                if (hh != null)
+                if (directory != null)
                 {
-                    PackageAppHelper.documentFile = hh;
+                    PackageAppHelper.documentFile = directory;
                 }
 
             };
@@ -590,12 +590,12 @@ namespace XamarinAndroid
             var adRequest = new AdRequest.Builder().Build();
             adView.LoadAd(adRequest);
 
-            var myAddLister = new AdListener();
-            myAddLister.AdLoaded += delegate
+            var adListener = new AdListener();
+            adListener.AdLoaded += delegate
             {
                 LoadInitAd();
             };
-            adView.AdListener = myAddLister;
+            adView.AdListener = adListener;
         }
 
         private void AdViewHelper_AdmobAdLoaded(object sender, EventArgs e) => LoadInitAd();
@@ -603,10 +603,10 @@ namespace XamarinAndroid
         private void LoadInitAd()
         {
             //init add fullscren
-            var INTERSETIAL = "<ADMOB_INTERSTITIAL_UNIT_ID>";
+            var interstitialUnitId = "<ADMOB_INTERSTITIAL_UNIT_ID>";
             if (intertitialAdsReady == null)
             {
-                intertitialAdsReady = new IntertitialAdsReady(INTERSETIAL);
+                intertitialAdsReady = new IntertitialAdsReady(interstitialUnitId);
                 intertitialAdsReady.LoadAd();
             }
             // The ad outlives a recreated activity, so its close goes to the live one.
@@ -733,37 +733,37 @@ namespace XamarinAndroid
             var txtColor = dialog.FindViewById<TextView>(Resource.Id.txt_color);
             txtColor.SetTextColor(TextColor);
             var SwitchTheme = dialog.FindViewById<Android.Widget.Switch>(Resource.Id.switch_theme);
-            SwitchTheme.Checked = Xamarin.Essentials.Preferences.Get("themeKey", false);
-            SwitchTheme.Click += (ss, ff) =>
+            SwitchTheme.Checked = Xamarin.Essentials.Preferences.Get(ThemeHelper.ThemeKey, false);
+            SwitchTheme.Click += (sender, e) =>
             {
                 bool newTheme = SwitchTheme.Checked;
-                Xamarin.Essentials.Preferences.Set("themeKey", newTheme);
+                Xamarin.Essentials.Preferences.Set(ThemeHelper.ThemeKey, newTheme);
                 ThemeHelper.Current.RaiseEvent(newTheme);
             };
 
-            var colorSpiiner = dialog.FindViewById<AndroidX.AppCompat.Widget.AppCompatSpinner>(Resource.Id.color_spinner);
+            var colorSpinner = dialog.FindViewById<AndroidX.AppCompat.Widget.AppCompatSpinner>(Resource.Id.color_spinner);
             Drawable drawable = ResourcesCompat.GetDrawable(Resources, ThemeHelper.ThemeDrawableId, Theme);
 
-            colorSpiiner.SetPopupBackgroundDrawable(drawable);
-            var sstList = ThemeList.GetAccentList();
-            var colorSpiinerAdapter = new GenericListAdapter<AccentModel>(sstList, Resource.Layout.support_simpletextviewlayout);
-            colorSpiinerAdapter.ItemViewTemplated += (sender, holder) =>
+            colorSpinner.SetPopupBackgroundDrawable(drawable);
+            var accents = ThemeList.GetAccentList();
+            var colorSpinnerAdapter = new GenericListAdapter<AccentModel>(accents, Resource.Layout.support_simpletextviewlayout);
+            colorSpinnerAdapter.ItemViewTemplated += (sender, holder) =>
             {
                 var textView = holder.ItemView.FindViewById<TextView>(Resource.Id.textView);
-                textView.Text = sstList[holder.ItemPosition].Title;
-                textView.SetTextColor(Color.ParseColor(sstList[holder.ItemPosition].Color));
+                textView.Text = accents[holder.ItemPosition].Title;
+                textView.SetTextColor(Color.ParseColor(accents[holder.ItemPosition].Color));
             };
 
-            colorSpiiner.Adapter = colorSpiinerAdapter;
-            colorSpiiner.SetSelection(sstList.FindIndex(a => a.Value == ThemeHelper.AccentValue));
-            colorSpiiner.ItemSelected += (sender, e) =>
+            colorSpinner.Adapter = colorSpinnerAdapter;
+            colorSpinner.SetSelection(accents.FindIndex(a => a.Value == ThemeHelper.AccentValue));
+            colorSpinner.ItemSelected += (sender, e) =>
             {
-                var data = sstList.ElementAt(e.Position);
+                var data = accents.ElementAt(e.Position);
                 if (data != null)
                 {
                     if (data.Value != CurrentAccent)
                     {
-                        Xamarin.Essentials.Preferences.Set("accentKey", data.Value);
+                        Xamarin.Essentials.Preferences.Set(ThemeHelper.AccentKey, data.Value);
                         ThemeHelper.Current.RaiseEvent(data.Value);
                     }
                 }
@@ -777,8 +777,8 @@ namespace XamarinAndroid
             }
             if (list.Count > 0)
             {
-                var depth = list[PackageAppHelper.SortBy];
-                SorterAppMenu.SetTitle(depth);
+                var title = list[PackageAppHelper.SortBy];
+                SorterAppMenu.SetTitle(title);
             }
 
         }
@@ -801,21 +801,19 @@ namespace XamarinAndroid
             var txtTitle = dialog.FindViewById<TextView>(Resource.Id.dialogHeader);
             txtTitle.SetTextColor(textColor);
 
-            var colorSpiiner = dialog.FindViewById<AppCompatSpinner>(Resource.Id.itemsSpinner);
+            var sortSpinner = dialog.FindViewById<AppCompatSpinner>(Resource.Id.itemsSpinner);
             Drawable drawable = ResourcesCompat.GetDrawable(Resources, ThemeHelper.ThemeDrawableId, Theme);
 
-            colorSpiiner.SetPopupBackgroundDrawable(drawable);
-            var sstList = list;
-            var colorSpiinerAdapter = new GenericListAdapter<string>(sstList, Resource.Layout.support_simpletextviewlayout);
-            colorSpiinerAdapter.ItemViewTemplated += (sender, holder) =>
+            sortSpinner.SetPopupBackgroundDrawable(drawable);
+            var sortSpinnerAdapter = new GenericListAdapter<string>(list, Resource.Layout.support_simpletextviewlayout);
+            sortSpinnerAdapter.ItemViewTemplated += (sender, holder) =>
             {
-                var data = sstList[holder.ItemPosition];
+                var data = list[holder.ItemPosition];
 
                 var textView = holder.ItemView.FindViewById<TextView>(Resource.Id.textView);
                 textView.Text = data;
 
-                var a = sstList[holder.ItemPosition];
-                var index = sstList.IndexOf(a);
+                var index = list.IndexOf(data);
                 if (index == PackageAppHelper.SortBy)
                 {
                     textView.SetTextColor(accent);
@@ -826,15 +824,15 @@ namespace XamarinAndroid
                 }
 
             };
-            var positon = PackageAppHelper.SortBy;
-            colorSpiiner.Adapter = colorSpiinerAdapter;
-            colorSpiiner.SetSelection(positon);
-            colorSpiiner.ItemSelected += (sender, e) =>
+            var position = PackageAppHelper.SortBy;
+            sortSpinner.Adapter = sortSpinnerAdapter;
+            sortSpinner.SetSelection(position);
+            sortSpinner.ItemSelected += (sender, e) =>
             {
-                var data = sstList.ElementAt(e.Position);
+                var data = list.ElementAt(e.Position);
                 if (data != null)
                 {
-                    var index = sstList[e.Position];
+                    var index = list[e.Position];
 
                     if (e.Position != PackageAppHelper.SortBy)
                     {

@@ -59,14 +59,14 @@ namespace XamarinAndroid
                         var androidIndex = rootSDCard.AbsolutePath.IndexOf("Android");
                         var androidFolderPath = rootSDCard.AbsolutePath.Substring(androidIndex);
                         var sdCardPath = rootSDCard.AbsolutePath.Replace(androidFolderPath, "");
-                        var usbDevice = $"SD Card: {sdCardPath}";
+                        var displayPath = $"SD Card: {sdCardPath}";
 
                         sdCard = new RootInfo();
                         // This takes the last segment before "/Android/data/". In the example
                         // above it is "1234-5678".
                         sdCard.DisplayName = rootSDCard.AbsolutePath.Split(defaultSeparator).FirstOrDefault().Split('/').LastOrDefault();
                         sdCard.FullPath = rootSDCard.AbsolutePath;
-                        sdCard.DisplayPath = usbDevice;
+                        sdCard.DisplayPath = displayPath;
                         sdCard.Root = rootSDCard;
                     }
                 }
@@ -106,13 +106,13 @@ namespace XamarinAndroid
 
             List<File> directories = new List<File>();
 
-            List<string> images = new List<string>();
+            List<string> folderNames = new List<string>();
 
             // When defaultDirectories is false, only the names passed in publicNames are searched.
             // If both are empty, the result is an empty list.
             if (defaultDirectories)
             {
-                images = new List<string>()
+                folderNames = new List<string>()
                 {
                     Android.OS.Environment.DirectoryAlarms,
                     Android.OS.Environment.DirectoryDcim,
@@ -133,17 +133,17 @@ namespace XamarinAndroid
             if (publicNames != null &&
                 publicNames.Length > 0)
             {
-                foreach (var files in publicNames)
+                foreach (var name in publicNames)
                 {
-                    images.Add(files);
+                    folderNames.Add(name);
                 }
             }
 
             if (isDefaultPath)
             {
-                foreach (var image in images)
+                foreach (var folderName in folderNames)
                 {
-                    var path = System.IO.Path.Combine(storage.AbsolutePath, image);
+                    var path = System.IO.Path.Combine(storage.AbsolutePath, folderName);
 
                     var directory = new File(path);
 
@@ -162,9 +162,9 @@ namespace XamarinAndroid
                 // trailing slash, so Path.Combine joins cleanly.
                 var androidFolderPath = storage.AbsolutePath.Split(defaultSeparator).FirstOrDefault();
 
-                foreach (var image in images)
+                foreach (var folderName in folderNames)
                 {
-                    var path = System.IO.Path.Combine(androidFolderPath, image);
+                    var path = System.IO.Path.Combine(androidFolderPath, folderName);
 
                     var directory = new File(path);
 
@@ -364,20 +364,19 @@ namespace XamarinAndroid
                     // returns the raw URI path.
                     if (removeFirstPart.Contains(':'))
                     {
-                        var path1 = context.GetString(Resource.String.mainDirectory) + "/";
-                        var path2 = technicalPath.Split(':').LastOrDefault();
+                        var mainDirectory = context.GetString(Resource.String.mainDirectory) + "/";
+                        var relativePath = technicalPath.Split(':').LastOrDefault();
 
-                        var finalPath = path1 + path2;
+                        var finalPath = mainDirectory + relativePath;
 
                         return finalPath;
                     }
                 }
                 else if (technicalPath.Contains(':'))
                 {
-                    var path0 = technicalPath.Split(':').FirstOrDefault();
-                    var path1 = context.GetString(Resource.String.mainDirectory) + "/";
-                    var path2 = technicalPath.Split(':').LastOrDefault();
-                    var finalPath = path1 + path2;
+                    var mainDirectory = context.GetString(Resource.String.mainDirectory) + "/";
+                    var relativePath = technicalPath.Split(':').LastOrDefault();
+                    var finalPath = mainDirectory + relativePath;
 
                     return finalPath;
                 }
@@ -409,20 +408,19 @@ namespace XamarinAndroid
 
                     if (removeFirstPart.Contains(':'))
                     {
-                        var path1 = "/storage/emulated/0/";
-                        var path2 = technicalPath.Split(':').LastOrDefault();
+                        var primaryRoot = "/storage/emulated/0/";
+                        var relativePath = technicalPath.Split(':').LastOrDefault();
 
-                        var finalPath = path1 + path2;
+                        var finalPath = primaryRoot + relativePath;
 
                         return finalPath;
                     }
                 }
                 else if (technicalPath.Contains(':'))
                 {
-                    var path0 = technicalPath.Split(':').FirstOrDefault();
-                    var path1 = path0;
-                    var path2 = technicalPath.Split(':').LastOrDefault();
-                    var finalPath = "/" + path1 + "/" + path2;
+                    var volume = technicalPath.Split(':').FirstOrDefault();
+                    var relativePath = technicalPath.Split(':').LastOrDefault();
+                    var finalPath = "/" + volume + "/" + relativePath;
 
                     return finalPath;
                 }

@@ -382,7 +382,6 @@ namespace XamarinAndroid.Services
         {
             try
             {
-                var pack = appInfo;
                 System.Timers.Timer UninstallCheckTimer = new System.Timers.Timer();
                 var intent = new Intent(Intent.ActionDelete);
                 intent.SetData(Android.Net.Uri.Parse("package:" + appInfo.PackageName));
@@ -390,14 +389,14 @@ namespace XamarinAndroid.Services
                 UninstallCheckTimer.Start();
                 UninstallCheckTimer.Interval = 1000;
                 UninstallCheckTimer.Enabled = true;
-                UninstallCheckTimer.Elapsed += (object kk, ElapsedEventArgs mm) =>
+                UninstallCheckTimer.Elapsed += (object sender, ElapsedEventArgs e) =>
                 {
                     bool isInstalled = false;
                     try
                     {
                         // Uses the static package manager, so GetInstalledAppInfos must have run
                         // first.
-                        packageManager.GetPackageInfo(pack.PackageName, 0);
+                        packageManager.GetPackageInfo(appInfo.PackageName, 0);
                         isInstalled = true;
                     }
                     catch (PackageManager.NameNotFoundException)
@@ -406,7 +405,7 @@ namespace XamarinAndroid.Services
                     }
                     if (isInstalled == false)
                     {
-                        UninstallAppSuccessded?.Invoke(pack, true);
+                        UninstallAppSuccessded?.Invoke(appInfo, true);
                         UninstallCheckTimer.Stop();
                         UninstallCheckTimer.Dispose();
                     }
@@ -538,14 +537,14 @@ namespace XamarinAndroid.Services
                         destinationDir = externalMediaDirs[1];
                         if (destinationDir != null)
                         {
-                            // Keeps the volume root before "Android" for display:
+                            // Keeps the path from "Android" onward for display:
                             // "/storage/ABCD-1234/Android/data/..." shows as "SD Card:
-                            // /storage/ABCD-1234/" plus the folder name.
-                            var index = destinationDir.AbsolutePath.IndexOf("Android");
-                            var from = destinationDir.AbsolutePath.Substring(index);
-                            var sub = destinationDir.AbsolutePath.Replace(from, "");
-                            var sub2 = destinationDir.AbsolutePath.Replace(sub, "");
-                            path = "SD Card: " + sub2 + folderName;
+                            // Android/data/..." plus the folder name.
+                            var androidIndex = destinationDir.AbsolutePath.IndexOf("Android");
+                            var androidFolderPath = destinationDir.AbsolutePath.Substring(androidIndex);
+                            var volumeRoot = destinationDir.AbsolutePath.Replace(androidFolderPath, "");
+                            var relativePath = destinationDir.AbsolutePath.Replace(volumeRoot, "");
+                            path = "SD Card: " + relativePath + folderName;
 
                         }
                         else
@@ -563,8 +562,8 @@ namespace XamarinAndroid.Services
                 }
 
 
-                // The backup lands in the volume root plus "APK-Share", not in the app-specific
-                // directory returned above.
+                // The backup lands in destinationDir plus "APK-Share": the primary volume's root,
+                // or the card's app-specific directory.
                 var folder = new Java.IO.File(destinationDir + folderName);
                 folder.Mkdirs();
                 Java.IO.File desFile = new Java.IO.File(folder + Java.IO.File.Separator + appName + ".apk");
@@ -640,8 +639,8 @@ namespace XamarinAndroid.Services
                 }
                 else
                 {
-                    var df = packageManager.GetApplicationInfo(packageName, 0);
-                    string dir = df.SourceDir;
+                    var applicationInfo = packageManager.GetApplicationInfo(packageName, 0);
+                    string dir = applicationInfo.SourceDir;
                     unixtime = new Java.IO.File(dir).LastModified();
                 }
 

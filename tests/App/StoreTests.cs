@@ -22,7 +22,7 @@ namespace Tests.App
             var db = new SQLiteDataBase();
             Assert.Equal(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "XamarinSQLite.db3"), SQLiteDataBase.FilePath);
             Assert.StartsWith(d.Dir, SQLiteDataBase.FilePath);
-            Assert.Equal(SQLiteDataBase.FilePath, SQLiteDataBase2.FilePath);
+            Assert.Equal(SQLiteDataBase.FilePath, SQLiteImageDataBase.FilePath);
 
             var milk = new ProductItem { Title = "Milk", Size = "1L", Barcode = "111", Category = "Dairy" };
             db.AddProductAsync(milk);

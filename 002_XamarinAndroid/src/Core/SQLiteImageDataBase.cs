@@ -11,12 +11,12 @@ namespace XamarinAndroid.Core
     /// Wraps one SQLite connection shared by every instance; the connection is opened once per
     /// process and reused.
     /// </summary>
-    public class SQLiteDataBase2
+    public class SQLiteImageDataBase
     {
         SQLite.SQLiteConnection db;
         public static string FilePath = "";
         static SQLiteConnection Database;
-        public SQLiteDataBase2()
+        public SQLiteImageDataBase()
         {
             // Must run before db is assigned, since it creates the static connection on first use.
             var exists = LoadDataBasePath();

@@ -38,7 +38,7 @@ namespace XamarinAndroid.Data
         static Drawable dotIcon;
         static Drawable dotIconDark;
         static Color textColor;
-        public static SQLiteDataBase2 DataBase { get; private set; }
+        public static SQLiteImageDataBase DataBase { get; private set; }
       
         static TextView totalSize;
         static TextView selectedSize;
@@ -67,7 +67,7 @@ namespace XamarinAndroid.Data
         {
 
             if (DataBase == null)
-                DataBase = new SQLiteDataBase2();
+                DataBase = new SQLiteImageDataBase();
 
             // Handler that runs when MainActivity reports the storage-permission request has
             // finished; it saves the package files that were queued in SavingInfos before
@@ -150,28 +150,28 @@ namespace XamarinAndroid.Data
             googleCardView.SetCardBackgroundColor(backColor);
 
 
-            Drawable listDrawable;
+            Drawable sortDrawable;
             if (ThemeHelper.IsDark)
-                listDrawable = context.GetDrawable(Resource.Drawable.upsort);
+                sortDrawable = context.GetDrawable(Resource.Drawable.upsort);
             else
-                listDrawable = context.GetDrawable(Resource.Drawable.downsort);
+                sortDrawable = context.GetDrawable(Resource.Drawable.downsort);
 
             ImageButton sort = context.FindViewById<ImageButton>(Resource.Id.allsort);
-            sort.SetImageDrawable(listDrawable);
+            sort.SetImageDrawable(sortDrawable);
             sort.Click += (a, c) =>
             {
                 MutipleAction(context);
 
             };
 
-            Drawable listDrawable2;
+            Drawable menuDrawable;
             if (ThemeHelper.IsDark)
-                listDrawable2 = context.GetDrawable(Resource.Drawable.menu);
+                menuDrawable = context.GetDrawable(Resource.Drawable.menu);
             else
-                listDrawable2 = context.GetDrawable(Resource.Drawable.menu_dark);
+                menuDrawable = context.GetDrawable(Resource.Drawable.menu_dark);
 
             ImageButton allMenu = context.FindViewById<ImageButton>(Resource.Id.allmenu);
-            allMenu.SetImageDrawable(listDrawable2);
+            allMenu.SetImageDrawable(menuDrawable);
 
 
             Button allselect = context.FindViewById<Button>(Resource.Id.allselect);
@@ -203,12 +203,12 @@ namespace XamarinAndroid.Data
 
                 asyncTasker = new AsyncTasker(() =>
                 {
-                    bool res=PackageAppHelper.CleanFolder();
+                    PackageAppHelper.CleanFolder();
 
                     int counter = 0;
                     // Total is read once before the loop; it is the divisor for the progress
                     // percent.
-                    int fix = PackageAppHelper.SelectedAppInfos.Count;
+                    int total = PackageAppHelper.SelectedAppInfos.Count;
                     foreach (KeyValuePair<string, InstalledAppInfo> app in PackageAppHelper.SelectedAppInfos.ToList())
                     {
                         // exist stays false when the package file is missing; that app is skipped
@@ -216,20 +216,20 @@ namespace XamarinAndroid.Data
                         bool exist = false;
                         if (RenameApks)
                         {
-                            Java.IO.File f1 = new Java.IO.File(app.Value.FilePath);
-                            if (f1.Exists())
+                            Java.IO.File apkFile = new Java.IO.File(app.Value.FilePath);
+                            if (apkFile.Exists())
                             {
-                               Java.IO.File f2= PackageAppHelper.RenameFile(f1, app.Value.AppName + ".apk", true);
-                                files.Add(f2);
+                               Java.IO.File copy= PackageAppHelper.RenameFile(apkFile, app.Value.AppName + ".apk", true);
+                                files.Add(copy);
                                 exist = true;
                             }
                         }
                         else
                         {
-                            Java.IO.File f1 = new Java.IO.File(app.Value.FilePath);
-                            if (f1.Exists())
+                            Java.IO.File apkFile = new Java.IO.File(app.Value.FilePath);
+                            if (apkFile.Exists())
                             {
-                                files.Add(f1);
+                                files.Add(apkFile);
                                 exist = true;
                             }
                         }
@@ -241,10 +241,10 @@ namespace XamarinAndroid.Data
                             // Percent is taken from counter before it is incremented, so the first
                             // app shows 0 percent and the last shows (n-1)/n: with 4 apps, 0, 25,
                             // 50 and 75.
-                            var prerc = PercentageHelper.Percent(counter, fix);
-                            progressBarDialog.SetProgress((int)prerc);
+                            var percentValue = PercentageHelper.Percent(counter, total);
+                            progressBarDialog.SetProgress((int)percentValue);
 
-                            string percent = prerc.ToString() + "%";
+                            string percent = percentValue.ToString() + "%";
                             if (exist)
                             {
                                 progressBarDialog.Title = title + percent;
@@ -302,12 +302,12 @@ namespace XamarinAndroid.Data
             // Keeps the list, the backing list, the selection and the counters in sync after an
             // uninstall succeeds.
             PackageAppHelper.UninstallAppSuccessded -= uninstalled;
-            PackageAppHelper.UninstallAppSuccessded += uninstalled = (ll, cdd) =>
+            PackageAppHelper.UninstallAppSuccessded += uninstalled = (sender, succeeded) =>
             {
 
                 // The event sender is the uninstalled app info; a sender of another type gives
                 // null here.
-                InstalledAppInfo app = ll as InstalledAppInfo;
+                InstalledAppInfo app = sender as InstalledAppInfo;
                 Categories.Items.Remove(app);
                 CategoriesList.Remove(app);
 
@@ -372,31 +372,30 @@ namespace XamarinAndroid.Data
             {
                 // Items are read through the adapter at the bound position, not from
                 // CategoriesList, so the item matches what the adapter holds.
-                InstalledAppInfo game = Categories.Items[holder.ItemPosition];
-                LoadTemplated(holder, game);
+                InstalledAppInfo app = Categories.Items[holder.ItemPosition];
+                LoadTemplated(holder, app);
 
             };
-            Categories.ItemClicked += (dd, ff) =>
+            Categories.ItemClicked += (sender, app) =>
             {
 
-                ImageButton check = (dd as View).FindViewById<ImageButton>(Resource.Id.checkuncheck);
-                InstalledAppInfo fi = ff;
+                ImageButton check = (sender as View).FindViewById<ImageButton>(Resource.Id.checkuncheck);
                 // IsSelected on the item and the SelectedAppInfos dictionary are both updated;
                 // rows draw their check state from the dictionary.
-                fi.IsSelected = !PackageAppHelper.SelectedAppInfos.ContainsKey(fi.PackageName);
-                if (fi.IsSelected)
+                app.IsSelected = !PackageAppHelper.SelectedAppInfos.ContainsKey(app.PackageName);
+                if (app.IsSelected)
                 {
                     check.SetImageDrawable(checkIconChecked);
 
                     // The package name is the key, so selecting the same app twice keeps one
                     // entry.
-                    PackageAppHelper.SelectedAppInfos[fi.PackageName] = fi;
+                    PackageAppHelper.SelectedAppInfos[app.PackageName] = app;
                 }
                 else
                 {
                     check.SetImageDrawable(checkIcon);
-                    if (PackageAppHelper.SelectedAppInfos.ContainsKey(fi.PackageName))
-                        PackageAppHelper.SelectedAppInfos.Remove(fi.PackageName);
+                    if (PackageAppHelper.SelectedAppInfos.ContainsKey(app.PackageName))
+                        PackageAppHelper.SelectedAppInfos.Remove(app.PackageName);
                 }
                 UpdateStatus(context);
 
@@ -753,8 +752,8 @@ namespace XamarinAndroid.Data
                 return;
             option.Click += (a, c) =>
             {
-                InstalledAppInfo game = holder.Data as InstalledAppInfo;
-                AppInfoActivity.AppInfo = game;
+                InstalledAppInfo app = holder.Data as InstalledAppInfo;
+                AppInfoActivity.AppInfo = app;
                 Intent intent = new Intent(MainActivity.Current, typeof(AppInfoActivity));
                 intent.SetFlags(ActivityFlags.ClearTop | ActivityFlags.SingleTop);
                 MainActivity.Current.StartActivity(intent);
@@ -783,12 +782,12 @@ namespace XamarinAndroid.Data
 
             // IsMenuClicked blocks a second menu action until the context menu reports it has
             // closed, so one tap runs only one action.
-            holder.MenuItemClicked += (oo, nn) =>
+            holder.MenuItemClicked += (sender, data) =>
             {
                 if (IsMenuClicked)
                     return;
                 IsMenuClicked = true;
-                ExecuteMenu(MainActivity.Current, oo as IMenuItem, nn as InstalledAppInfo);
+                ExecuteMenu(MainActivity.Current, sender as IMenuItem, data as InstalledAppInfo);
                 IsMenuClicked = true;
 
             };
@@ -807,63 +806,62 @@ namespace XamarinAndroid.Data
         /// Runs one context menu action for the given app; async void, so exceptions here are not
         /// seen by the caller.
         /// </summary>
-        public static async void ExecuteMenu(AppCompatActivity context, IMenuItem menuItem, InstalledAppInfo game)
+        public static async void ExecuteMenu(AppCompatActivity context, IMenuItem menuItem, InstalledAppInfo app)
         {
 
-            IMenuItem mnuItem = menuItem;
             // sendApk is checked with its own if rather than joining the else-if chain, so after
             // sharing, the remaining checks still run and match nothing.
-            if (mnuItem.ItemId == Resource.Id.sendApk)
+            if (menuItem.ItemId == Resource.Id.sendApk)
             {
                 // With RenameApks, the package file is shared under the app name with an .apk
                 // extension instead of its original file name.
                 if (RenameApks)
                 {
-                    Java.IO.File f1 = new Java.IO.File(game.FilePath);
-                    Java.IO.File f2 = PackageAppHelper.RenameFile(f1, game.AppName + ".apk", true);
+                    Java.IO.File apkFile = new Java.IO.File(app.FilePath);
+                    Java.IO.File copy = PackageAppHelper.RenameFile(apkFile, app.AppName + ".apk", true);
                     await Share.RequestAsync(new ShareFileRequest
                     {
-                        Title = game.AppName,
-                        File = new ShareFile(f2.Path)
+                        Title = app.AppName,
+                        File = new ShareFile(copy.Path)
                     });
                 }
                 else
                 {
                     await Share.RequestAsync(new ShareFileRequest
                     {
-                        Title = game.AppName,
-                        File = new ShareFile(game.FilePath)
+                        Title = app.AppName,
+                        File = new ShareFile(app.FilePath)
                     });
                 }
             }
-            if (mnuItem.ItemId == Resource.Id.openStore)
+            if (menuItem.ItemId == Resource.Id.openStore)
             {
-                SupportHelper.OpenBrowser(context, game.StoreLink);
+                SupportHelper.OpenBrowser(context, app.StoreLink);
             }
-            else if (mnuItem.ItemId == Resource.Id.playStore)
+            else if (menuItem.ItemId == Resource.Id.playStore)
             {
-                PackageAppHelper.LaunchApp(context, game);
+                PackageAppHelper.LaunchApp(context, app);
             }
-            else if (mnuItem.ItemId == Resource.Id.shareStoreLink)
+            else if (menuItem.ItemId == Resource.Id.shareStoreLink)
             {
-                await Share.RequestAsync(game.StoreLink);
+                await Share.RequestAsync(app.StoreLink);
             }
-            else if (mnuItem.ItemId == Resource.Id.copyStoreLink)
+            else if (menuItem.ItemId == Resource.Id.copyStoreLink)
             {
-                await Clipboard.SetTextAsync(game.StoreLink);
+                await Clipboard.SetTextAsync(app.StoreLink);
                 Toast.MakeText(context, Resource.String.copied, ToastLength.Long).Show();
 
             }
-            else if (mnuItem.ItemId == Resource.Id.remove_game)
+            else if (menuItem.ItemId == Resource.Id.remove_game)
             {
-                PackageAppHelper.UnInstallApp(context, game);
+                PackageAppHelper.UnInstallApp(context, app);
             }
-            else if (mnuItem.ItemId == Resource.Id.saveApk)
+            else if (menuItem.ItemId == Resource.Id.saveApk)
             {
                 bool hasPermission = PackageAppHelper.IsStoragePermissionGranted(context);
                 if (hasPermission)
                 {
-                    PackageAppHelper.SaveAPKToSDCardAsync(context, game);
+                    PackageAppHelper.SaveAPKToSDCardAsync(context, app);
 
                 }
                 else
@@ -871,12 +869,12 @@ namespace XamarinAndroid.Data
                     // Without permission, the app is queued in SavingInfos, so the
                     // permission-result handler saves it.
                     if (MainActivity.SavingInfos != null)
-                        MainActivity.SavingInfos[game.PackageName] = game;
+                        MainActivity.SavingInfos[app.PackageName] = app;
                 }
             }
-            else if (mnuItem.ItemId == Resource.Id.infoApk)
+            else if (menuItem.ItemId == Resource.Id.infoApk)
             {
-                AppInfoActivity.AppInfo = game;
+                AppInfoActivity.AppInfo = app;
                 NavigationService.Navigate(context, typeof(AppInfoActivity));
             }
         }
@@ -895,16 +893,16 @@ namespace XamarinAndroid.Data
 
             MainActivity.Current.ShowHideMic(false);
 
-            searchViewListener.FocusChanged += (uu, oo) =>
+            searchViewListener.FocusChanged += (sender, hasFocus) =>
             {
-                MainActivity.Current.ShowHideMic(oo);
+                MainActivity.Current.ShowHideMic(hasFocus);
             };
 
-            searchViewListener.QueryTextChanged += (ss, ee) =>
+            searchViewListener.QueryTextChanged += (sender, query) =>
         {
             if (searchViewListener.Microphone == null)
                 searchViewListener.SetMicrophone(MainActivity.Current.mic);
-            if (string.IsNullOrEmpty(ee))
+            if (string.IsNullOrEmpty(query))
             {
                 // Clearing the query reloads the full list and its adapter, which replaces the
                 // search adapter in the view.
@@ -913,39 +911,37 @@ namespace XamarinAndroid.Data
             else
             {
                 MainActivity.Current.ShowHideMic(true);
-                string query = ee;
 
                 RecyclerView suggestionList = context.FindViewById<RecyclerView>(Resource.Id.gameslist);
                 // The match is case-insensitive on the app name and keeps at most four results.
-                IEnumerable<InstalledAppInfo> games = CategoriesList.Where(p => p.AppName.ToLower().Contains(query.ToLower())).Take(4).ToList();
+                IEnumerable<InstalledAppInfo> apps = CategoriesList.Where(p => p.AppName.ToLower().Contains(query.ToLower())).Take(4).ToList();
 
                 // A new adapter is built on every keystroke; SearchCategories always points to the
                 // latest one.
-                SearchCategories = new GenericRecyclerViewAdapter<InstalledAppInfo>(suggestionList, games, Resource.Layout.file_design, true, true);
+                SearchCategories = new GenericRecyclerViewAdapter<InstalledAppInfo>(suggestionList, apps, Resource.Layout.file_design, true, true);
 
                 SearchCategories.ItemViewTemplated += (dd, holder) =>
                 {
-                    InstalledAppInfo game = SearchCategories.Items[holder.ItemPosition];
-                    LoadTemplated(holder, game);
+                    InstalledAppInfo app = SearchCategories.Items[holder.ItemPosition];
+                    LoadTemplated(holder, app);
 
                 };
-                SearchCategories.ItemClicked += (dd, ff) =>
+                SearchCategories.ItemClicked += (sender, app) =>
                 {
 
-                    ImageButton check = (dd as View).FindViewById<ImageButton>(Resource.Id.checkuncheck);
-                    InstalledAppInfo fi = ff;
-                    fi.IsSelected = !PackageAppHelper.SelectedAppInfos.ContainsKey(fi.PackageName);
-                    if (fi.IsSelected)
+                    ImageButton check = (sender as View).FindViewById<ImageButton>(Resource.Id.checkuncheck);
+                    app.IsSelected = !PackageAppHelper.SelectedAppInfos.ContainsKey(app.PackageName);
+                    if (app.IsSelected)
                     {
                         check.SetImageDrawable(checkIconChecked);
 
-                        PackageAppHelper.SelectedAppInfos[fi.PackageName] = fi;
+                        PackageAppHelper.SelectedAppInfos[app.PackageName] = app;
                     }
                     else
                     {
                         check.SetImageDrawable(checkIcon);
-                        if (PackageAppHelper.SelectedAppInfos.ContainsKey(fi.PackageName))
-                            PackageAppHelper.SelectedAppInfos.Remove(fi.PackageName);
+                        if (PackageAppHelper.SelectedAppInfos.ContainsKey(app.PackageName))
+                            PackageAppHelper.SelectedAppInfos.Remove(app.PackageName);
                     }
                     UpdateStatus(context);
 
@@ -997,8 +993,7 @@ namespace XamarinAndroid.Data
                 {
                     if (MainActivity.IsConnected)
                     {
-                        Bitmap response = await DownloadImageAsync(imageUrl);
-                        img = response;
+                        img = await DownloadImageAsync(imageUrl);
                     }
                 }
 
@@ -1007,8 +1002,7 @@ namespace XamarinAndroid.Data
             {
                 if (MainActivity.IsConnected)
                 {
-                    Bitmap response = await DownloadImageAsync(imageUrl);
-                    img = response;
+                    img = await DownloadImageAsync(imageUrl);
 
                 }
             }
@@ -1031,8 +1025,7 @@ namespace XamarinAndroid.Data
                 if (!imageUrl.Trim().StartsWith("https", StringComparison.OrdinalIgnoreCase))
                     return null;
 
-                var response = await _client.GetByteArrayAsync(imageUrl);
-                byte[] imageBytes = response;
+                byte[] imageBytes = await _client.GetByteArrayAsync(imageUrl);
 
 
                 if (imageBytes != null)

@@ -20,14 +20,14 @@ namespace XamarinAndroid.Core
 
         public SQLiteDataBase()
         {
-            bool result = LoadDataBasePath();
+            LoadDataBasePath();
             // The connection is static, so every instance uses the same one once the path has been
             // set.
             db = Database;
             // CreateTable only adds what is missing, so running it on each construction keeps
             // existing rows.
             db.CreateTable<ProductItem>();
-            var tableMapping = db.GetMapping<ProductItem>();
+            db.GetMapping<ProductItem>();
 
         }
 
@@ -137,8 +137,8 @@ namespace XamarinAndroid.Core
 
         public int RemoveProductAsync(string barcode)
         {
-            var table = db.Table<ProductItem>().FirstOrDefault(i => i.Barcode == barcode);
-            return table == null ? 0 : db.Delete(table);
+            var product = db.Table<ProductItem>().FirstOrDefault(i => i.Barcode == barcode);
+            return product == null ? 0 : db.Delete(product);
         }
 
         public void DeleteAllProductAsync()
@@ -148,8 +148,8 @@ namespace XamarinAndroid.Core
 
         public int RemoveProductAsync(int id)
         {
-            var table = db.Table<ProductItem>().FirstOrDefault(i => i.Id == id);
-            return table == null ? 0 : db.Delete(table);
+            var product = db.Table<ProductItem>().FirstOrDefault(i => i.Id == id);
+            return product == null ? 0 : db.Delete(product);
         }
 
         public bool IsExist(string barcode)

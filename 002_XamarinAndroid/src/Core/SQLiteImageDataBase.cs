@@ -19,7 +19,7 @@ namespace XamarinAndroid.Core
         public SQLiteImageDataBase()
         {
             // Must run before db is assigned, since it creates the static connection on first use.
-            var exists = LoadDataBasePath();
+            LoadDataBasePath();
             db = Database;
             db.CreateTable<ImageSQL>();
             db.GetMapping<ImageSQL>();

@@ -63,7 +63,7 @@ namespace XamarinAndroid.Core
             var adapter = new GenericPagerAdapter<string>(list, this.InflateViewId);
             // Page events are re-raised with the fragment as sender; subscribers must attach
             // before this view is created or the first pages are templated unseen.
-            adapter.ItemViewTemplated += (object? dd, PagerAdapterViewHolder gg) => { ItemViewTemplated?.Invoke(this, gg); };
+            adapter.ItemViewTemplated += (object? sender, PagerAdapterViewHolder holder) => { ItemViewTemplated?.Invoke(this, holder); };
 
             this.mSlidingTabScrollView = view.FindViewById<SlidingTabScrollView>(this.SlidingTabScrollViewId);
             this.mViewPager = view.FindViewById<AndroidX.ViewPager.Widget.ViewPager>(this.ViewPagerId);

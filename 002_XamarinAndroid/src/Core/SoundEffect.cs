@@ -22,7 +22,7 @@ namespace XamarinAndroid.Core
 
             // API 21 is where SoundPool.Builder and AudioAttributes appear; older devices take the
             // stream-type constructor.
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 var audioAttrib = new AudioAttributes.Builder().SetContentType(AudioContentType.Music).SetUsage(AudioUsageKind.Game).Build();
                 soundPool = new SoundPool.Builder().SetMaxStreams(3).SetAudioAttributes(audioAttrib).Build();

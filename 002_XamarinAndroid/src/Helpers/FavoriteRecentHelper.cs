@@ -26,20 +26,20 @@ namespace XamarinAndroid.Helpers
         /// Moves an existing ID to the end so the list stays in order of use; isFav picks which
         /// list and file are changed.
         /// </summary>
-        public static void SaveFav(ProductItem wordModel, bool isFav = false)
+        public static void SaveFav(ProductItem item, bool isFav = false)
         {
 
 
             string text = "";
-            if (IsExist(wordModel, isFav))
+            if (IsExist(item, isFav))
             {
                 if (isFav)
                 {
-                    FavList.Remove(wordModel.Id);
+                    FavList.Remove(item.Id);
                 }
                 else
                 {
-                    RecentList.Remove(wordModel.Id);
+                    RecentList.Remove(item.Id);
                 }
             }
             if (isFav)
@@ -49,7 +49,7 @@ namespace XamarinAndroid.Helpers
                 {
                     FavList.RemoveAt(0);
                 }
-                FavList.Add(wordModel.Id);
+                FavList.Add(item.Id);
                 text = StorageHelper.SerializeObjectToString(FavList);
 
             }
@@ -59,7 +59,7 @@ namespace XamarinAndroid.Helpers
                 {
                     RecentList.RemoveAt(0);
                 }
-                RecentList.Add(wordModel.Id);
+                RecentList.Add(item.Id);
                 text = StorageHelper.SerializeObjectToString(RecentList);
 
             }
@@ -163,8 +163,8 @@ namespace XamarinAndroid.Helpers
             {
                 if (isFav)
                 {
-                    bool af = (FavList.Where(p => p == item.Id).Count()) > 0;
-                    if (af)
+                    bool found = (FavList.Where(p => p == item.Id).Count()) > 0;
+                    if (found)
                     {
                         return true;
                     }
@@ -175,8 +175,8 @@ namespace XamarinAndroid.Helpers
                 }
                 else
                 {
-                    bool g = (RecentList.Where(p => p == item.Id).Count()) > 0;
-                    if (g)
+                    bool found = (RecentList.Where(p => p == item.Id).Count()) > 0;
+                    if (found)
                     {
                         return true;
                     }

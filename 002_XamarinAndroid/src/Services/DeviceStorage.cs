@@ -29,8 +29,8 @@ namespace XamarinAndroid.Services
         {
             StatFs stat = new StatFs(Path);
             // Total bytes are block count times block size; long avoids overflow on large volumes.
-            long blockSize = stat.BlockCountLong * stat.BlockSizeLong;
-            return blockSize;
+            long totalSpace = stat.BlockCountLong * stat.BlockSizeLong;
+            return totalSpace;
         }
 
         /// <summary>
@@ -51,11 +51,11 @@ namespace XamarinAndroid.Services
         public long BusyMemory()
         {
             StatFs stat = new StatFs(Path);
-            long blockSize = stat.BlockCountLong * stat.BlockSizeLong;
+            long totalSpace = stat.BlockCountLong * stat.BlockSizeLong;
             long availableSpace = stat.AvailableBlocksLong * stat.BlockSizeLong;
             // Used space is total minus available, read from one StatFs snapshot so both figures
             // agree.
-            long busyStorage = (blockSize - availableSpace);
+            long busyStorage = (totalSpace - availableSpace);
             return busyStorage;
         }
     }

@@ -422,7 +422,7 @@ namespace XamarinAndroid.Services
             // Runtime permission is checked on API 23 and up; when missing, a request is sent
             // through MainActivity.Current with request code 1 and false is returned right away,
             // before the user answers.
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 if (context.CheckSelfPermission(Android.Manifest.Permission.WriteExternalStorage) == Permission.Granted)
                 {
@@ -632,7 +632,7 @@ namespace XamarinAndroid.Services
             {
                 // FirstInstallTime exists from API 9; older versions fall back to the package
                 // file's modified time.
-                if ((int)Build.VERSION.SdkInt > 8)
+                if (Build.VERSION.SdkInt > BuildVersionCodes.Froyo)
                 {
                     PackageInfo packageInfo = packageManager.GetPackageInfo(packageName, 0);
                     unixtime = packageInfo.FirstInstallTime;

@@ -97,7 +97,7 @@ namespace Android.OS
 
     public class Bundle : Java.Lang.Object { }
 
-    public enum BuildVersionCodes { Kitkat = 19, Lollipop = 21, N = 24 }
+    public enum BuildVersionCodes { Froyo = 8, Kitkat = 19, Lollipop = 21, M = 23, N = 24 }
 
     public static class Build
     {
